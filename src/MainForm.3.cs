@@ -378,6 +378,7 @@ namespace typingCS
             }
             else if (args.Length == 1) { return false; }
             else { path = args[1]; }
+            path = path.Replace('/', '\\');
             char opt2 = path[0];
             if (opt2 == '=') { DebugMode = true; }
             // A path that itself starts with an option character is not treated as a file.
@@ -389,7 +390,7 @@ namespace typingCS
             }
             else
             {
-                TextPath = Environment.CurrentDirectory + "\\" + path;
+                TextPath = Environment.CurrentDirectory.Replace('/', '\\') + "\\" + path;
             }
             // Returns true only after an error was shown, which makes LoadSetting abort.
             if (CheckFile(TextPath))
@@ -418,7 +419,7 @@ namespace typingCS
             DialogResult fix = OpenDlg.ShowDialog();
             if (fix == DialogResult.OK)
             {
-                TextPath = OpenDlg.FileName;
+                TextPath = OpenDlg.FileName.Replace('/', '\\');
             }
             else
             {
@@ -488,7 +489,7 @@ namespace typingCS
             DialogResult fix = OpenDlg.ShowDialog();
             if (fix == DialogResult.OK)
             {
-                ListPath = OpenDlg.FileName;
+                ListPath = OpenDlg.FileName.Replace('/', '\\');
             }
             else
             {
@@ -776,7 +777,7 @@ namespace typingCS
                     }
                 }
                 IgnoreProg = true;
-                EncodeMode = MainForm.ImageToWchar(out @out, ref conf);
+                EncodeMode = ImageToWchar(out @out, ref conf);
                 IgnoreProg = false;
                 r = new string(@out);
             }
@@ -864,7 +865,7 @@ namespace typingCS
                 if (fix == DialogResult.OK)
                 {
                     EnableHide();
-                    ListPath = OpenDlg.FileName;
+                    ListPath = OpenDlg.FileName.Replace('/', '\\');
                     Modify = true;
                 }
                 else
@@ -898,7 +899,7 @@ namespace typingCS
                 DialogResult fix = OpenDlg.ShowDialog();
                 if (fix == DialogResult.OK)
                 {
-                    TextPath = OpenDlg.FileName;
+                    TextPath = OpenDlg.FileName.Replace('/', '\\');
                     if (!CheckText())
                     {
                         ReadText(true);

@@ -54,7 +54,7 @@ namespace typingCS {
 			WordMode = true;
 
 			Assembly Assem = Assembly.GetEntryAssembly();
-			ExePath = Assem.Location;
+			ExePath = Assem.Location.Replace( '/', '\\' );
 			ExeName = PathToName( ExePath );
 
 			GetDefPath( out NormPathJ, ExePath, LOG_NAME_J );

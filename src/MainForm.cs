@@ -413,11 +413,12 @@ namespace typingCS
         static bool Modify;
         enum enmode
         {
-            ANSI,
-            UTF16,
-            UTF16BE,
-            UTF8N,
-            UTF8B
+            ASC,
+            UTF8,
+            UTF16L,
+            UTF16B,
+            EUC,
+            SJIS
         }
         static enmode EncodeMode;
         static int PostExist;
@@ -855,8 +856,9 @@ namespace typingCS
 			return false;
 		}
         enum d2mode {
-            DONE_NONE, DONE_YES, DONE_NG
+            DONE2_ZERO, DONE2_YES, DONE2_NO, DONE2_HOLD, DONE2_PROTECT
         }
+        public enum ifmode { ALWAYS_LEFT, SOMETIME_LEFT }
         /// <summary>
         /// Must be paired with CloseDC and must not nest, since hDC and pOldFont are single static
         /// slots.
@@ -897,6 +899,145 @@ namespace typingCS
         private static int BsBasic;
         private static int ime_prev;
         private static string temp;
+        public const string READ_ERROR = "が読み込めません";
+        /// <summary>
+        /// Decimals of the progress in the logs: 2 gives LOG_NUM 100 and LOG_STR "0#".
+        /// </summary>
+        const int LOG_COL = 2;
+        static int INFO_COL;
+        const uint UCS_20 = 0x20;
+        const char CR = '\r';
+        const char LF = '\n';
+        const uint KANA_DK = 0xFF9E;
+        const uint KANA_HD = 0xFF9F;
+        const uint UNI_DAKU = 0x309B;
+        const uint UNI_HDAK = 0x309C;
+        /// <summary>
+        /// After these a line end or a space stays as one space; after other text it is dropped.
+        /// </summary>
+        const string ALPHA_NUM = "!-~０-９Ａ-Ｚａ-ｚ";
+        /// <summary>
+        /// Characters that may stand four times in a row before short mode folds them.
+        /// </summary>
+        const string ALLOW_FOUR = "0-9０-９";
+        static readonly string[] JPN_ENG = { "和文", "英文" };
+        /// <summary>
+        /// The encodings in enmode order, for the title.
+        /// </summary>
+        static readonly string[] z = { "ASCII", "UTF-8", "UTF-16", "UTF-16BE", "EUC-JP", "Shift_JIS" };
+        /// <summary>
+        /// The four faces indexed as Prop*2 + Mincho: gothic, mincho, proportional gothic,
+        /// proportional mincho.
+        /// </summary>
+        static readonly string[] MS_FONT_NAMES = { "ＭＳ ゴシック", "ＭＳ 明朝", "ＭＳ Ｐゴシック", "ＭＳ Ｐ明朝" };
+        static readonly string[] UME_FONT_NAMES = { "Ume Gothic", "Ume Mincho", "Ume P Gothic", "Ume P Mincho" };
+        static bool[] MsExist = new bool[4];
+        static bool[] UmeExist = new bool[4];
+        public static bool[] MsMenu = new bool[2];
+        public static readonly byte[] OK_COLOR_TBL = { 255, 224, 192, 160, BLACK_LEVEL, 96, 64, 0 };
+        public static readonly int[] FONT_SIZE_TBL = { 12, 14, 16, 18, 20, 24, 28, 32, 36, 40, 48, 56, 64, 72 };
+        static Color OK_COLOR;
+        static readonly Color INFO_COLOR = Color.PaleGreen;
+        static readonly Color START_COLOR = Color.LightSkyBlue;
+        static readonly Color DONE_COLOR = Color.Khaki;
+        static readonly Color MISS_COLOR = Color.LightPink;
+        static readonly Color MISSD_COLOR = Color.Orange;
+        /// <summary>
+        /// The settings' defaults by byte, as RegMgr stores them: byte 0 is the format, 31-34 the
+        /// window position (-1, -1 centres the first window), 46-49 its size.
+        /// </summary>
+        static readonly byte[] defa = {
+            REG_VER, 0, 0, 0, 0, 0, 0, DEF_JPN_HIST,
+            DEF_ENG_HIST, DEF_TEXT_SIZE, DEF_LIST_SIZE, DEF_ENG_RATIO, DEF_KCONV, 0, 0, DEF_QUALITY,
+            DEF_QUALITY, 1, 1, 1, 1, 1, 1, DEF_DELETE,
+            0, DEF_SHORT, 0, DEF_DELETE, DEF_RESUME, 0, 0, 255,
+            255, 255, 255, 0, 0, 0, 0, DEF_LEVEL,
+            0, 0, DEF_K2MUL, 0, 0, DEF_COMPACT_SIZE, 0, 0,
+            0, 0, 1, 1, 0, 0, DEF_DELAY, 0,
+            0, 0, 0, 0, 1, 0, 0, 0 };
+        /// <summary>
+        /// Nonzero for the bytes typing.bin may override: all but the format, the window
+        /// position and size, OldUbuntu and Bin.
+        /// </summary>
+        static readonly byte[] rmask = {
+            0, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1,
+            1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 0,
+            0, 0, 0, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 0, 0,
+            0, 0, 1, 1, 1, 1, 1, 1, 1, 0, 0, 1, 1, 1, 1, 1 };
+        static byte[] old = new byte[SZ_ADDR];
+        static byte[] rdat = new byte[SZ_ADDR];
+        static bool no_dat;
+        static int[] SafeMode = new int[2];
+        static byte[] Mincho = new byte[3];
+        static bool[] RightAlign = new bool[2];
+        static int[] Hist = new int[2];
+        static int[] FontSize = new int[3];
+        static bool[] Bold = new bool[2];
+        static int[] Quality = new int[2];
+        static bool[] MsFont = new bool[6];
+        static bool[] Delete = new bool[2];
+        static bool[] Swap = new bool[2];
+        static bool[] Prop = new bool[2];
+        static bool[] WordWrap = new bool[2];
+        static int[] Multi = new int[2];
+        static bool[] AutoBack = new bool[2];
+        static int[] Hold = new int[2];
+        static byte OkLevel;
+        static Point Loc;
+        static Size Sz;
+        static bool MultiEngG1;
+        static bool MultiAdv;
+        static bool PrevMulti;
+        /// <summary>
+        /// The .pos file: position and short-mode flag, then ok, lap, miss and k2. The '0' before
+        /// k2 tells ReadPos that k2 needs no conversion.
+        /// </summary>
+        const string PosFmt = "{0} {1}\r\n{2} {3} / {4} /0{5}\r\n";
+        /// <summary>
+        /// Room for the list with every line end doubled to CRLF.
+        /// </summary>
+        static char[] List = new char[MAX_LIST_SIZE * 2];
+        static char[] From = new char[MAX_EDIT + 2];
+        static char[] FromW = new char[MAX_EDIT];
+        static uint[] ZenA = new uint[SZ_A];
+        static uint[] HanB = new uint[SZ_A];
+        static uint[] ZenPool = new uint[MAX_POOL];
+        static uint[] CntPool = new uint[MAX_POOL];
+        static uint[] PoolType = new uint[MAX_POOL];
+        static uint[] HanPool = new uint[MAX_POOL];
+        static string[,] RecBase = new string[4, RECORD];
+        static int[] RecNum = new int[4];
+        static sbyte[] KeyboardState = new sbyte[256];
+        static char[] ZeroStrW = new char[1];
+        static string ExePath, ExeName, ConfPath, NormPathJ, NormPathE, PartPathJ, PartPathE, TextName, Today;
+        static string TextPath = string.Empty, ListPath = string.Empty, PosPath = string.Empty;
+        static IntPtr hFontList, hFontText, hFontDlg;
+        static Rectangle WorkArea;
+        static Rectangle MainRect;
+        static uint DispProg;
+        static MessageBoxButtons MbYesNoCancel = MessageBoxButtons.YesNoCancel;
+        static Point Google, SavePnt, PrvPnt, CurrMouse;
+        Control LastFocus;
+        static string PrevW = string.Empty;
+        static int RawSize;
+        static int IgnoreShow;
+        static int may2020;
+        static int NewIme;
+        static int ProtectEvents;
+        static int FastLevel;
+        static bool FastIme;
+        static int pime;
+        static bool Quit;
+        static bool FileQuit;
+        static bool ArgMode;
+        static bool DebugMode;
+        static bool IgnoreList;
+        static bool IgnoreProg;
+        static bool AfterErase;
+        static bool AfterFirstActivate;
+        static bool Direct;
+        static bool Skip;
+        static IntPtr MustEraseGoogle;
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.TextBox hFrom;
         private System.Windows.Forms.TextBox hList;

@@ -31,7 +31,7 @@ namespace typingCS
 
       private static char ToZenKanaW(uint w)
       {
-         uint i;
+         int i;
 
          // Only the half-width kana block 0xff61-0xff9f is looked up. KANA_HAN holds
          // half-width/full-width pairs, and '\0' means no match.

@@ -158,7 +158,7 @@ namespace typingCS
 				time = CurrTime - StartTime;
 				Lap = time;
 				// The bonus is (K2Mode - 10) * K2 / 10; for example, K2Mode 15 and K2 4 give 2.
-				ok2 = MyMulDiv(K2Mode - 10, K2, 10);
+				ok2 = MyMulDiv((uint)(K2Mode - 10), K2, 10);
 				speed = Ok + ok2;
 				lap = MyMulDiv(speed, 300, time);
 				// Accuracy includes the bonus, so 90 hits and 10 misses give 90.

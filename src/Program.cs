@@ -21,6 +21,8 @@ namespace typingCS
         [STAThread]
         static void Main()
         {
+            // EUC-JP (code page 20932) comes from this provider.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
             //detect Wine and refuse to run
             IntPtr h = NativeMethods.GetModuleHandleA(
