@@ -173,4 +173,42 @@ public class RuleTests
             Register(head, null);
         }
     }
+
+    /// <summary>
+    /// The text as ReadText shapes it from what the file held.
+    /// </summary>
+    static string Shaped(string raw, bool shortMode, bool kconv)
+    {
+        Set("IgnoreProg", true);
+        Set("Temp", raw.ToCharArray());
+        Set("TextW", new char[raw.Length * 2 + 1]);
+        Set("Short", shortMode);
+        Set("PrevShort", shortMode);
+        Set("KConv", kconv);
+        object form = FormatterServices.GetUninitializedObject(F);
+        // The constructor's table of special characters; none of them stands in these texts.
+        F.GetField("SP_CHAR_W", All).SetValue(form, new char[4]);
+        F.GetField("SP_CHAR_D", All).SetValue(form, new uint[4]);
+        F.GetMethod("MakeTextByTemp", All).Invoke(form, null);
+        char[] t = Get<char[]>("TextW");
+        return new string(t, 0, Array.IndexOf(t, '\0'));
+    }
+
+    [Fact]
+    public void TextShaping()
+    {
+        // A line end after Latin text becomes a space, after Japanese it goes; runs of spaces
+        // keep one.
+        Assert.Equal("abc def ghi", Shaped("abc\r\ndef  ghi\n", false, true));
+        Assert.Equal("日本語", Shaped("日本\n語\r\n", false, true));
+        // Half-width kana with their marks become full-width unless kana conversion is off.
+        Assert.Equal("ガギパ", Shaped("ｶﾞｷﾞ ﾊﾟ", false, true));
+        Assert.Equal("ｶﾞｷﾞﾊﾟ", Shaped("ｶﾞｷﾞ ﾊﾟ", false, false));
+        // Short mode folds a character from its fourth repeat and a unit from its fourth copy;
+        // digits may stand four times.
+        Assert.Equal("あああいう", Shaped("ああああああいう", true, true));
+        Assert.Equal("ababab.", Shaped("abababababab.", true, true));
+        Assert.Equal("10000", Shaped("1000000", true, true));
+        Assert.Equal("ああああああいう", Shaped("ああああああいう", false, true));
+    }
 }
