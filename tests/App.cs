@@ -8,12 +8,12 @@ using System.Threading;
 
 /// <summary>
 /// typing.exe started as a user starts it, from a temporary folder holding its files, on the
-/// display the tests run in, driven with xdotool.
+/// display the tests run in, and driven with xdotool.
 /// </summary>
 sealed class App : IDisposable
 {
     public readonly string Dir;
-    readonly string home;
+    public readonly string Home;
     Process proc;
     readonly StringBuilder err = new StringBuilder();
 
@@ -21,8 +21,8 @@ sealed class App : IDisposable
     {
         string src = typeof(App).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "TypingDir").Value;
         Dir = Path.Combine(Path.GetTempPath(), "typing-" + Guid.NewGuid().ToString("N"));
-        home = Dir + "-home";
-        Directory.CreateDirectory(home);
+        Home = Dir + "-home";
+        Directory.CreateDirectory(Home);
         foreach (string f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
         {
             string dst = Path.Combine(Dir, f.Substring(src.Length));
@@ -31,36 +31,36 @@ sealed class App : IDisposable
         }
     }
 
-    public string Path_(string name) => Path.Combine(Dir, name);
+    public string this[string name] => Path.Combine(Dir, name);
 
-    public void Write(string name, string text, Encoding enc) => File.WriteAllBytes(Path_(name), enc.GetBytes(text));
+    /// <summary>
+    /// The same path as the program writes it.
+    /// </summary>
+    public string Win(string name) => this[name].Replace('/', '\\');
 
     public string Errors { get { lock (err) return err.ToString(); } }
 
     /// <summary>
-    /// Starts the program and waits for a window whose title holds title.
+    /// Starts the program and waits for its main window, whose title holds the text's name.
     /// </summary>
-    public void Start(string title, params string[] args)
+    public void Start(string textName, params string[] args)
     {
         var psi = new ProcessStartInfo("mono", "typing.exe " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
         {
             WorkingDirectory = Dir,
             UseShellExecute = false,
             RedirectStandardError = true,
-            RedirectStandardOutput = true,
         };
         psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-        psi.EnvironmentVariables["HOME"] = home;
+        psi.EnvironmentVariables["HOME"] = Home;
         proc = Process.Start(psi);
         proc.ErrorDataReceived += (s, e) => { lock (err) err.AppendLine(e.Data); };
-        proc.OutputDataReceived += (s, e) => { };
         proc.BeginErrorReadLine();
-        proc.BeginOutputReadLine();
-        WaitWindow(title);
-        Thread.Sleep(1500);
+        Window(textName);
+        Thread.Sleep(1000);
     }
 
-    public static string Xdo(string args)
+    static string Xdo(string args)
     {
         var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
         string o = p.StandardOutput.ReadToEnd();
@@ -69,44 +69,47 @@ sealed class App : IDisposable
     }
 
     /// <summary>
-    /// The title of a window of this program that holds part, waiting up to 20 seconds for it.
+    /// The title of the program's newest window whose title matches the regular expression part,
+    /// once there is one.
     /// </summary>
-    public string WaitWindow(string part)
+    public string Window(string part) => Xdo("getwindowname " + Id(part));
+
+    string Id(string part)
     {
-        string t = null;
-        Until(() => (t = Titles().FirstOrDefault(x => x.Contains(part))) != null, "a window titled " + part);
-        return t;
+        string id = null;
+        Until(() => (id = Xdo("search --onlyvisible --name \"" + part + "\"").Split('\n').Last()).Length > 0, "window " + part);
+        return id;
     }
 
-    public string[] Titles()
-    {
-        if (proc.HasExited) return new string[0];
-        string ids = Xdo("search --pid " + proc.Id + " --onlyvisible --name .");
-        return ids.Split('\n').Where(i => i.Length > 0).Select(i => Xdo("getwindowname " + i)).ToArray();
-    }
+    public bool HasWindow(string part) => Xdo("search --onlyvisible --name \"" + part + "\"").Length > 0;
 
     public void Until(Func<bool> cond, string what, int seconds = 20)
     {
         var sw = Stopwatch.StartNew();
         while (!cond())
         {
-            if (sw.Elapsed.TotalSeconds > seconds) throw new TimeoutException("no " + what + "; windows: " + string.Join(" | ", Titles()) + "\n" + Errors);
+            if (sw.Elapsed.TotalSeconds > seconds) throw new TimeoutException("no " + what + "\n" + Errors);
             Thread.Sleep(200);
         }
     }
 
-    public void Key(params string[] keys)
+    /// <summary>
+    /// Presses keys in the window whose title holds part, as a user at the keyboard does.
+    /// </summary>
+    public void Keys(string part, params string[] keys)
     {
+        Xdo("windowfocus --sync " + Id(part));
         foreach (string k in keys)
         {
             Xdo("key " + k);
-            Thread.Sleep(300);
+            Thread.Sleep(400);
         }
     }
 
-    public void Type(string s)
+    public void Type(string part, string s)
     {
-        Xdo("type --delay 150 '" + s + "'");
+        Xdo("windowfocus --sync " + Id(part));
+        Xdo("type --delay 150 \"" + s + "\"");
         Thread.Sleep(500);
     }
 
@@ -115,6 +118,6 @@ sealed class App : IDisposable
     public void Dispose()
     {
         if (proc != null && !proc.HasExited) proc.Kill();
-        try { Directory.Delete(Dir, true); Directory.Delete(home, true); } catch (IOException) { }
+        try { Directory.Delete(Dir, true); Directory.Delete(Home, true); } catch (IOException) { }
     }
 }
