@@ -176,6 +176,9 @@ namespace typingCS
 					// Prompts in this sequence offer only Yes or No, and YesNoCancel is restored
 					// afterwards.
 					MbYesNoCancel = MessageBoxButtons.YesNo;
+					// HOLD keeps the timer from asking again while the questions are up, and makes
+					// Report date the result now.
+					Done2 = d2mode.DONE2_HOLD;
 					Report(1);
 					AutoLog(-2);
 					SavePos(false);

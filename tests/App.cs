@@ -50,6 +50,7 @@ sealed class App : IDisposable
             WorkingDirectory = Dir,
             UseShellExecute = false,
             RedirectStandardError = true,
+            StandardErrorEncoding = Encoding.UTF8,
         };
         psi.EnvironmentVariables["MONO_IOMAP"] = "all";
         psi.EnvironmentVariables["HOME"] = Home;
