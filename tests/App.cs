@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 /// <summary>
@@ -78,11 +79,16 @@ sealed class App : IDisposable
     string Id(string part)
     {
         string id = null;
-        Until(() => (id = Xdo("search --onlyvisible --name \"" + part + "\"").Split('\n').Last()).Length > 0, "window " + part);
+        Until(() => (id = Find(part)) != null, "window " + part);
         return id;
     }
 
-    public bool HasWindow(string part) => Xdo("search --onlyvisible --name \"" + part + "\"").Length > 0;
+    /// <summary>
+    /// Titles are matched here: Mono's WM_NAME, which xdotool searches, mangles Japanese.
+    /// </summary>
+    string Find(string part) => Xdo("search --onlyvisible --name .").Split('\n').LastOrDefault(i => i.Length > 0 && Regex.IsMatch(Xdo("getwindowname " + i), part));
+
+    public bool HasWindow(string part) => Find(part) != null;
 
     public void Until(Func<bool> cond, string what, int seconds = 20)
     {

@@ -113,4 +113,100 @@ public class JobTests
             a.Until(() => a.Errors.Contains("ShellExecute: " + a["通常ログ.e.csv"]), "opened log");
         }
     }
+
+    [Fact]
+    public void KeysResetRetryAndGoBack()
+    {
+        using (var a = new App())
+        {
+            Text(a, "e.txt", "abc def ghi\n", Encoding.ASCII);
+            a.Start("e.txt", "e.txt");
+            a.Type("e.txt", "ab");
+            // Insert resets the clock: split log, position and file names are offered.
+            a.Keys("e.txt", "Insert");
+            a.Keys(Box, "Return");
+            a.Until(() => File.Exists(a["分割ログ.ee.csv"]), "split log");
+            a.Keys(Box, "Return");
+            a.Until(() => File.Exists(a["e.pos"]), "position");
+            Assert.StartsWith("2 @", File.ReadAllText(a["e.pos"]));
+            a.Keys(Box, "Return");
+            a.Until(() => File.Exists(a["typing.cfg"]), "file names");
+            // PageUp goes back to the saved state, logging what was typed since.
+            a.Type("e.txt", "c");
+            a.Keys("e.txt", "Prior");
+            a.Keys(Box, "Return");
+            a.Until(() => File.ReadAllLines(a["分割ログ.ee.csv"]).Length == 3, "second split log line");
+            // Home goes back to the start; saving then drops the position file.
+            a.Keys("e.txt", "Home");
+            a.Keys(Box, "Return");
+            a.Keys("e.txt", "ctrl+s");
+            a.Until(() => !File.Exists(a["e.pos"]), "position dropped");
+        }
+    }
+
+    [Fact]
+    public void FileMenuSavesReportsAndExits()
+    {
+        using (var a = new App())
+        {
+            Text(a, "e.txt", "abc def\n", Encoding.ASCII);
+            a.Start("e.txt", "e.txt");
+            a.Type("e.txt", "ab");
+            a.Keys("e.txt", "alt+f", "s");
+            a.Until(() => File.Exists(a["e.pos"]) && File.Exists(a["分割ログ.ee.csv"]) && File.Exists(a["typing.cfg"]), "saved files");
+            a.Keys("e.txt", "alt+f", "e");
+            a.Keys(Box, "Return");
+            a.Keys("e.txt", "alt+f", "x");
+            Assert.True(a.Exited(10000));
+            Assert.Equal(14, Settings(a)[0]);
+        }
+    }
+
+    [Fact]
+    public void OptionsChangeTheSettings()
+    {
+        using (var a = new App())
+        {
+            a.Start("Test.txt");
+            // A larger bold list font; the text font dialog is cancelled.
+            a.Keys("Test.txt", "alt+o", "l");
+            a.Keys("配列フォント", "Down", "alt+b", "Return");
+            a.Keys("Test.txt", "alt+o", "t");
+            a.Keys("例題フォント", "Down", "alt+b", "Escape");
+            // A sound on a miss, from the other settings.
+            a.Keys("Test.txt", "alt+o", "s");
+            a.Keys("その他の設定", "alt+a", "Return");
+            // The drawing benchmark reports its rate.
+            a.Keys("Test.txt", "alt+o", "Up", "Return");
+            a.Keys(Box, "Return");
+            a.Keys("Test.txt", "alt+f", "x");
+            Assert.True(a.Exited(10000));
+            byte[] set = Settings(a);
+            Assert.Equal((36, 1), (set[10], set[14]));
+            Assert.Equal((40, 0), (set[9], set[13]));
+            Assert.Equal(1, set[24]);
+
+            a.Start("Test.txt");
+            a.Keys("Test.txt", "alt+o", "Return");
+            a.Keys("Test.txt", "alt+f", "x");
+            Assert.True(a.Exited(10000));
+            set = Settings(a);
+            Assert.Equal((32, 0, 0), (set[10], set[14], set[24]));
+        }
+    }
+
+    [Fact]
+    public void FunctionKeysLookUpTheText()
+    {
+        using (var a = new App())
+        {
+            Text(a, "k.txt", "漢字を調べる\n", Encoding.UTF8);
+            a.Start("k.txt", "k.txt");
+            // F3 takes three characters, F9 the word; with no dictionary running, the web.
+            a.Keys("k.txt", "F3");
+            a.Until(() => a.Errors.Contains("ShellExecute: https://google.co.jp/search?ie=utf-8&q=%E6%BC%A2%E5%AD%97%E3%82%92\n"), "search for three characters");
+            a.Keys("k.txt", "F9");
+            a.Until(() => a.Errors.Contains("ShellExecute: https://google.co.jp/search?ie=utf-8&q=%E6%BC%A2%E5%AD%97\n"), "search for the word");
+        }
+    }
 }
