@@ -74,9 +74,12 @@ public class JobTests
             a.Start("z.txt", "z.txt");
             // A Japanese text starts with a space; then full-width letters take half-width keys.
             a.Type("z.txt", " bx");
+            a.Window("正1\\+0誤1");
+            // Shift+Space skips a character without counting it.
+            a.Keys("z.txt", "shift+space");
             System.Threading.Thread.Sleep(1000);
             a.Keys("z.txt", "ctrl+s");
-            a.Until(() => File.ReadAllText(a["z.pos"]).StartsWith("2 @"), "saved position");
+            a.Until(() => File.ReadAllText(a["z.pos"]).StartsWith("3 @"), "saved position");
             string[] n = File.ReadAllText(a["z.pos"]).Split(new[] { ' ', '\r', '\n', '/' }, StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal("4", n[2]);
             Assert.True(int.Parse(n[3]) > 50, string.Join("|", n));
@@ -207,6 +210,33 @@ public class JobTests
             a.Until(() => a.Errors.Contains("ShellExecute: https://google.co.jp/search?ie=utf-8&q=%E6%BC%A2%E5%AD%97%E3%82%92\n"), "search for three characters");
             a.Keys("k.txt", "F9");
             a.Until(() => a.Errors.Contains("ShellExecute: https://google.co.jp/search?ie=utf-8&q=%E6%BC%A2%E5%AD%97\n"), "search for the word");
+        }
+    }
+
+    [Fact]
+    public void OpenAnotherTextAndList()
+    {
+        using (var a = new App())
+        {
+            Text(a, "e.txt", "abc def\n", Encoding.ASCII);
+            Text(a, "f.txt", "xyz\n", Encoding.ASCII);
+            Text(a, "List/my.list.txt", "A B C\n", Encoding.ASCII);
+            a.Start("e.txt", "e.txt");
+            a.Keys("e.txt", "ctrl+o");
+            a.Keys("^e.txt$", "ctrl+a");
+            a.Type("^e.txt$", "f.txt");
+            a.Keys("^e.txt$", "Return");
+            Assert.StartsWith("f.txt (3:ASCII:英文", a.Window("f.txt"));
+            a.Keys("f.txt", "alt+f", "l");
+            a.Keys("^QWERTY.list.txt$", "ctrl+a");
+            a.Type("^QWERTY.list.txt$", "my.list.txt");
+            a.Keys("^QWERTY.list.txt$", "Return");
+            // On exit the new file names go to typing.cfg.
+            a.Keys("f.txt", "alt+f", "x");
+            a.Keys(Box, "Return");
+            Assert.True(a.Exited(10000));
+            string[] cfg = File.ReadAllLines(a["typing.cfg"], Encoding.Unicode);
+            Assert.Equal(new[] { a.Win("List/my.list.txt"), a.Win("f.txt") }, cfg.Take(2));
         }
     }
 }
