@@ -903,7 +903,7 @@ namespace typingCS
         /// <summary>
         /// Decimals of the progress in the logs: 2 gives LOG_NUM 100 and LOG_STR "0#".
         /// </summary>
-        const int LOG_COL = 2;
+        static readonly int LOG_COL = 2;
         static int INFO_COL;
         const uint UCS_20 = 0x20;
         const char CR = '\r';
