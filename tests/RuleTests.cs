@@ -80,8 +80,23 @@ public class RuleTests
         Assert.Equal((12u, 50u, 3u, 10u), (Get<uint>("OkSum"), Get<uint>("LapSum"), Get<uint>("MissSum"), Get<uint>("K2Sum")));
     }
 
-    static byte[] Registered(string head) =>
-        (byte[])Registry.CurrentUser.CreateSubKey(@"Software\velrevan\typing").GetValue(head);
+    /// <summary>
+    /// A new folder taken as typing.exe's: its name names the registry value, typing.bin is read
+    /// there.
+    /// </summary>
+    static string ExeDir()
+    {
+        string dir = TempDir();
+        Set("ExePath", dir.Replace('/', '\\') + "\\typing.exe");
+        Set("no_dat", false);
+        return dir;
+    }
+
+    static byte[] Registered(string head)
+    {
+        using (RegistryKey k = Registry.CurrentUser.CreateSubKey(@"Software\velrevan\typing"))
+            return (byte[])k.GetValue(head);
+    }
 
     static void Register(string head, byte[] value)
     {
@@ -94,10 +109,8 @@ public class RuleTests
     [Fact]
     public void SettingsRoundTripAndClamping()
     {
-        string dir = TempDir();
+        string dir = ExeDir();
         string head = Path.GetFileName(dir);
-        Set("ExePath", dir.Replace('/', '\\') + "\\typing.exe");
-        Set("no_dat", false);
         try
         {
             Call("RegMgr", rgmode.LOAD_REG);
@@ -150,10 +163,8 @@ public class RuleTests
     [Fact]
     public void BinFileOverridesMaskedBytes()
     {
-        string dir = TempDir();
+        string dir = ExeDir();
         string head = Path.GetFileName(dir);
-        Set("ExePath", dir.Replace('/', '\\') + "\\typing.exe");
-        Set("no_dat", false);
         byte[] reg = (byte[])Get<byte[]>("defa").Clone();
         reg[58] = 1; // Bin
         byte[] bin = (byte[])reg.Clone();
