@@ -163,6 +163,8 @@ namespace typingCS
 				this.MultiCombo.Items.Add(num.ToString());
 				checked { ++num; }
 			}
+			// Multi holds a line count of 1 to 5, so the combo index is the count minus one.
+			this.MultiCombo.SelectedIndex = checked(this.multi[(int)this.eng] - 1);
 			this.SoundCheck.Checked = this.sound;
 			this.AlwaysCheck.Checked = this.always;
 			this.SurrCheck.Checked = this.surr;
@@ -257,8 +259,6 @@ namespace typingCS
 				MainForm.DlgSz = checked(MainForm.DlgSz + 1);
 				this.MultiLabel.Visible = true;
 				this.MultiCombo.Visible = true;
-				// Multi holds a line count of 1 to 5, so the combo index is the count minus one.
-				this.MultiCombo.SelectedIndex = checked(this.multi[(int)this.eng] - 1);
 			}
 			if (MainForm.CompactMode0)
 			{
@@ -472,8 +472,8 @@ namespace typingCS
 					}
 					else
 					{
-						this.safe[0] = this.SafeCheck.Checked;
-						this.SafeCheck.Checked = this.safe[0];
+						this.safe[(int)num] = this.SafeCheck.Checked;
+						this.SafeCheck.Checked = this.safe[(int)this.eng];
 					}
 					if (MainForm.SwapMode)
 					{
@@ -498,7 +498,7 @@ namespace typingCS
 				if (this.multi[(int)this.eng] != num)
 				{
 					this.WordCheck.Enabled = this.multi[(int)this.eng] > 1;
-					this.safe[((num > 1) ? 1 : 0)] = this.SafeCheck.Checked;
+					this.safe[(((num <= 1) && (this.eng == 0)) ? 0 : 1)] = this.SafeCheck.Checked;
 					this.SafeCheck.Checked = this.safe[(((this.multi[(int)this.eng] <= 1) && (this.eng == 0)) ? 0 : 1)];
 					this.SafeCheck.Text = ((this.multi[(int)this.eng] > 1) || (this.eng != 0)) ? SAFE_STR2 : SAFE_STR1;
 				}

@@ -398,8 +398,8 @@ namespace typingCS
                 {
                     SaveDone = 1;
                     sw.Write(oh);
+                    Modify = false;
                 }
-                Modify = false;
             }
             finally
             {

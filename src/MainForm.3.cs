@@ -56,7 +56,7 @@ namespace typingCS
                 SetFont(hInfo, FontList);
                 hFontList = FontList.ToHfont();
             }
-            hList.BackColor = hText.ForeColor = OK_COLOR;
+            hList.BackColor = hText.BackColor = OK_COLOR;
             // Dark backgrounds (level below 128) get white text, light ones black.
             hList.ForeColor = hText.ForeColor = ((OkLevel < 128) ? Color.White : Color.Black);
             SetListWindow(center);

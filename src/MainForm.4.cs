@@ -423,7 +423,7 @@ namespace typingCS
 							flag = true;
 						}
 						bool flag3;
-						if (OkLevel == etcForm.color && Multi[eng] == etcForm.multi[(int)Eng] && (SAFEMODE() != 0) == etcForm.safe[(etcForm.multi[(int)etcForm.eng] > 1) ? 1 : 0] && Swap[eng] == etcForm.swap[(int)Eng])
+						if (OkLevel == etcForm.color && Multi[eng] == etcForm.multi[(int)Eng] && (SAFEMODE() != 0) == etcForm.safe[((etcForm.multi[(int)etcForm.eng] <= 1) && (etcForm.eng == 0)) ? 0 : 1] && Swap[eng] == etcForm.swap[(int)Eng])
 						{
 							flag3 = WordWrap[eng] != etcForm.word[(int)Eng];
 						}

@@ -713,7 +713,7 @@ namespace typingCS
       private bool ReadList()
       {
          System.IO.FileInfo a = new System.IO.FileInfo(ListPath);
-         long size = a.Length;
+         long size = a.Exists ? a.Length : 0;
          int size0;
          char[] text;
          if (size > 8190) size0 = 8190; else size0 = (int)size;

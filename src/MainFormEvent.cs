@@ -404,7 +404,7 @@ namespace typingCS
 				}
 				PrevW = sb.ToString();
 			}
-			if (PosRaw >= NumRaw)
+			if (PosRaw < NumRaw)
 			{
 				WriteInfo(ime);
 			}
@@ -692,7 +692,7 @@ namespace typingCS
 					mod = org[k];
 					if (mod >= 128)
 					{
-						j = org[++k];
+						j = (++k < len) ? org[k] : 0u;
 						// 0x8e must be followed by a trail byte from 0xa1 to 0xdf.
 						if (mod == 0x8e)
 						{
@@ -741,7 +741,7 @@ namespace typingCS
 				org[j++] = (byte)c;
 				if (FirstOfPairA((byte)c))
 				{
-					c = org[++k];
+					c = (++k < len) ? org[k] : 0u;
 					if (SecondOfPairA((byte)c))
 					{
 						org[j++] = (byte)c;

@@ -9,7 +9,7 @@ public delegate int select_t(int p);
 /// Laid out for RtlGetVersion; dwOSVersionInfoSize must be set to the marshaled size before the
 /// call.
 /// </summary>
-[StructLayout(LayoutKind.Sequential)]
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 public struct OSVERSIONINFOEX
 {
     public uint dwOSVersionInfoSize;

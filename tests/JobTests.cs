@@ -195,6 +195,17 @@ public class JobTests
             Assert.True(a.Exited(10000));
             set = Settings(a);
             Assert.Equal((32, 0, 0), (set[10], set[14], set[24]));
+
+            // English text on one line: the hold box keeps its slot when the line count changes.
+            Text(a, "e.txt", "abc def\n", Encoding.ASCII);
+            a.Start("e.txt", "e.txt");
+            a.Keys("e.txt", "alt+o", "s");
+            a.Keys("その他の設定", "alt+s", "alt+t", "Down", "Return");
+            a.Keys("e.txt", "alt+f", "x");
+            a.Keys(Box, "Return");
+            Assert.True(a.Exited(10000));
+            set = Settings(a);
+            Assert.Equal((0, 2, 1), (set[1], set[51], set[52]));
         }
     }
 

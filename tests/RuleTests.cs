@@ -222,4 +222,20 @@ public class RuleTests
         Assert.Equal("10000", Shaped("1000000", true, true));
         Assert.Equal("ああああああいう", Shaped("ああああああいう", false, true));
     }
+
+    static string Decoded(byte[] raw)
+    {
+        Set("IgnoreProg", true);
+        object[] args = { null, raw };
+        Call("ImageToWchar", args);
+        return new string((char[])args[0]);
+    }
+
+    [Fact]
+    public void DecodingALoneLeadByteAtTheEnd()
+    {
+        // Shift_JIS drops it; EUC-JP without its trail byte is not taken as EUC-JP, and is read.
+        Assert.Equal("日本語", Decoded(new byte[] { 0x93, 0xFA, 0x96, 0x7B, 0x8C, 0xEA, 0x82 }));
+        Decoded(new byte[] { 0xB8, 0xEC, 0xA4 });
+    }
 }
