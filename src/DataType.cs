@@ -23,17 +23,6 @@ public enum ltmode { TEXT_MODE, LIST_MODE }
 /// </summary>
 public enum chmode { NORMAL, SECOND, FIRST, DAKU }
 
-public enum WH { WH_KEYBOARD = 2, WH_MOUSE = 7 }
-
-public enum nCmd { SW_HIDE = 0 }
-
-public enum vk { BACK = 8, RETURN = 13, DOWN = 40 }
-
-public static class User32
-{
-    public enum EM { GETWORDBREAKPROC = 0x00D1 }
-}
-
 /// <summary>
 /// What the mouse hook's lParam points to: the cursor in screen coordinates first.
 /// </summary>

@@ -100,7 +100,7 @@ namespace typingCS {
 			MouseHookDelegate = new HookHandler( MouseProc );
 
 			// 元のワードブレイクプロシージャを保存
-			OldEditWordBreakProcDelegate = NativeMethods.SendMessage( hText.Handle, (uint)User32.EM.GETWORDBREAKPROC, IntPtr.Zero, IntPtr.Zero );
+			OldEditWordBreakProcDelegate = NativeMethods.SendMessage( hText.Handle, EM_GETWORDBREAKPROC, IntPtr.Zero, IntPtr.Zero );
 
 			// テキストボックスのコールバック
 			EditWordBreakProcDelegate = new EditWordBreakProcHandler(EditWordBreakProc);
@@ -109,8 +109,8 @@ namespace typingCS {
 			// The hooks are bound to the UI thread's id with no module handle, so they see only
 			// this thread's input.
 			int tid = NativeMethods.GetWindowThreadProcessId(this.Handle, out pid);
-			hKeyHook   = NativeMethods.SetWindowsHookEx((int)WH.WH_KEYBOARD, KeyHookDelegate  , IntPtr.Zero, tid);
-			hMouseHook = NativeMethods.SetWindowsHookEx((int)WH.WH_MOUSE   , MouseHookDelegate, IntPtr.Zero, tid);
+			hKeyHook   = NativeMethods.SetWindowsHookEx(WH_KEYBOARD, KeyHookDelegate  , IntPtr.Zero, tid);
+			hMouseHook = NativeMethods.SetWindowsHookEx(WH_MOUSE   , MouseHookDelegate, IntPtr.Zero, tid);
 
 			// フォントの指定
 			SetFont( hList, FontList );

@@ -70,7 +70,7 @@ namespace typingCS
 		{
 			if (MustEraseGoogle != IntPtr.Zero)
 			{
-				NativeMethods.ShowWindow(MustEraseGoogle, (int)nCmd.SW_HIDE);
+				NativeMethods.ShowWindow(MustEraseGoogle, SW_HIDE);
 				MustEraseGoogle = IntPtr.Zero;
 			}
 		}
@@ -311,10 +311,10 @@ namespace typingCS
 			if (OldIme) return;
 			// The probe is skipped while Enter, Down, space, Backspace or Ctrl with M or H is
 			// held, because these keys change the composition.
-			if (GetKey((int)vk.RETURN) < 0) return;
-			if (GetKey((int)vk.DOWN) < 0) return;
+			if (GetKey(VK_RETURN) < 0) return;
+			if (GetKey(VK_DOWN) < 0) return;
 			if (GetKey(' ') < 0) return;
-			if (GetKey((int)vk.BACK) < 0) return;
+			if (GetKey(VK_BACK) < 0) return;
 			if (GetKey(VK_CONTROL) < 0) if (GetKey('M') < 0 || GetKey('H') < 0) return;
 			if (!NativeMethods.ImmGetOpenStatus(hIMC)) return;
 			if (NativeMethods.ImmGetCompositionStringW(hIMC, 8 /* GCS_COMPSTR */, IntPtr.Zero, 0) != 0) OldIme = true;
