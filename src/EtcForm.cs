@@ -86,10 +86,10 @@ namespace typingCS
 			// DlgSz counts the option rows to lay out. Each visible feature mode below adds to it,
 			// and it sets the final dialog height.
 			MainForm.DlgSz = 14;
-			MainForm.DlgWidth = 0xee;
-			MainForm.DlgLabel = 140;
-			MainForm.DlgBase = 14;
-			MainForm.DlgCombo = 0x54;
+			MainForm.DlgWidth = MainForm.DLG_WIDTH;
+			MainForm.DlgLabel = MainForm.DLG_LABEL;
+			MainForm.DlgBase = MainForm.DLG_MARGIN_TOP;
+			MainForm.DlgCombo = MainForm.DLG_COMBO_NUM;
 			MainForm.DlgCnt = 0;
 			int num = 0;
 			// Hold choices run from basic to basic+17, so a stored hold value maps to combo index
@@ -97,7 +97,7 @@ namespace typingCS
 			if (MainForm.AutoBackMode)
 			{
 				num = 0;
-				while (num < 0x12)
+				while (num < MainForm.MAX_HOLD)
 				{
 					checked { this.HoldCombo.Items.Add((this.basic + num).ToString()); }
 					checked { ++num; }
@@ -122,7 +122,7 @@ namespace typingCS
 			}
 			this.EngCombo.SelectedIndex = num;
 			num = 0;
-			while (num < 13)
+			while (num < MainForm.SZ_HIST)
 			{
 				this.HistCombo.Items.Add(num.ToString());
 				checked { ++num; }
@@ -149,7 +149,7 @@ namespace typingCS
 			this.ColorCombo.ItemHeight = 0x10;
 			this.ColorCombo.SelectedIndex = num;
 			num = 0;
-			while (num < 0x10)
+			while (num < MainForm.SZ_K2)
 			{
 				// Index i shows (10 + 2i) / 10, so 16 items cover 1.0 to 4.0. k2 is stored as ten
 				// times the multiplier: k2 = 14 gives index 2, shown as "1.4".
@@ -158,7 +158,7 @@ namespace typingCS
 			}
 			this.K2Combo.SelectedIndex = checked(this.k2 - 10) / 2;
 			num = 1;
-			while (num <= 5)
+			while (num <= MainForm.MAX_MULTI)
 			{
 				this.MultiCombo.Items.Add(num.ToString());
 				checked { ++num; }
@@ -237,7 +237,7 @@ namespace typingCS
 			if (MainForm.MorningMode)
 			{
 				MainForm.DlgSz = checked(MainForm.DlgSz + 1);
-				this.MorningCheck.Text = "午前" + 5.ToString() + "時まで日付を進めない(&X)";
+				this.MorningCheck.Text = "午前" + MainForm.MORNING.ToString() + "時まで日付を進めない(&X)";
 				this.MorningCheck.Visible = true;
 				this.MorningCheck.Checked = this.morning;
 			}
@@ -248,7 +248,7 @@ namespace typingCS
 				this.DelayCombo.Visible = true;
 				// Delay index i means i tenths of a second, from 0.0 to 1.5. Index 5 is "0.5", and
 				// delay stores the index itself.
-				for (num = 0; num < 0x10; num = checked(num + 1))
+				for (num = 0; num < MainForm.SZ_DELAY; num = checked(num + 1))
 				{
 					this.DelayCombo.Items.Add((((double)num) / 10.0).ToString("0.0"));
 				}
@@ -364,7 +364,7 @@ namespace typingCS
 			MainForm.MyDlg(this.SafeCheck);
 			// Rows are laid out two per line, 27 pixels each. With DlgSz 14 the buttons sit at
 			// DlgBase + (15 / 2) * 27 = 14 + 189 = 203.
-			MainForm.OkCancel(this, checked(MainForm.DlgBase + checked(checked(checked(MainForm.DlgSz + 1) / 2) * 0x1b)), this.EtcOkButton, this.EtcCancelButton);
+			MainForm.OkCancel(this, checked(MainForm.DlgBase + checked(checked(checked(MainForm.DlgSz + 1) / 2) * MainForm.DLG_INTERVAL)), this.EtcOkButton, this.EtcCancelButton);
 			protect = false;
 		}
 
@@ -525,7 +525,7 @@ namespace typingCS
 				e.Graphics.FillRectangle(brush, new Rectangle(checked(e.Bounds.X + 1), checked(e.Bounds.Y + 1), checked(e.Bounds.Width - 2), checked(e.Bounds.Height - 2)));
 				// Dark shades below 0x80 get white text and the rest black, so the number stays
 				// readable on its own colour.
-				TextRenderer.DrawText(e.Graphics, s, MainForm.FontDlg, new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height), (num < 0x80) ? Color.White : Color.Black, color, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+				TextRenderer.DrawText(e.Graphics, s, MainForm.FontDlg, new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height), (num < MainForm.BLACK_LEVEL) ? Color.White : Color.Black, color, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
 				e.DrawFocusRectangle();
 			}
 			finally

@@ -79,7 +79,7 @@ namespace typingCS
 			{
 				MainForm.MyDlg(this.MsCheck);
 			}
-			MainForm.OkCancel(this, checked(MainForm.DlgBase + checked(checked(checked(MainForm.DlgSz + 1) / 2) * 0x1b)), this.FontOkButton, this.FontCancelButton);
+			MainForm.OkCancel(this, checked(MainForm.DlgBase + checked(checked(checked(MainForm.DlgSz + 1) / 2) * MainForm.DLG_INTERVAL)), this.FontOkButton, this.FontCancelButton);
 		}
 
 		private void OkButton_Click(object sender, EventArgs e)

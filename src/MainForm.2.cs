@@ -69,8 +69,8 @@ namespace typingCS
                 Hold[0] = defa[61];
                 AutoBack[0] = (defa[62] != 0);
                 Morning = (defa[63] != 0);
-                MultiEngG1 = Multi[(int)Eng] > 1 ? true : false;
-                MultiAdv = !MultiEngG1 && Eng == 0 ? false : true;
+                MultiEngG1 = Multi[Eng] > 1;
+                MultiAdv = MultiEngG1 || Eng != 0;
                 return;
             }
             string head;
@@ -103,7 +103,7 @@ namespace typingCS
                         len = fs.Read(rdat, 0, len);
                     // The file counts only if it starts with the format byte 14 and supplies all
                     // SZ_ADDR bytes; a short or foreign file is ignored.
-                    rz = !no_dat && rdat[0] == 14 && len == SZ_ADDR;
+                    rz = !no_dat && rdat[0] == REG_VER && len == SZ_ADDR;
                 }
                 finally
                 {
@@ -119,7 +119,7 @@ namespace typingCS
                 rc2 = rbuf == null ? 0 : rbuf.Length;
                 // Registry data without the leading 14 is treated as absent, so every byte falls
                 // back to defa.
-                if (rc2 != 0 && rbuf[0] != 14) rc2 = 0; //同じキーにXP版が書き込んだものが退避してあるのを無視
+                if (rc2 != 0 && rbuf[0] != REG_VER) rc2 = 0; //同じキーにXP版が書き込んだものが退避してあるのを無視
                 for (rc = 0; rc < (rc2 < SZ_ADDR ? rc2 : SZ_ADDR); rc++) // 読み込んだ値を保管
                     old[rc] = tmp[rc] = rbuf[rc];
                 for (; rc < SZ_ADDR; rc++)    // 足りない分は初期値
@@ -200,14 +200,14 @@ namespace typingCS
                 AutoBack[0] = (tmp[62] != 0);
                 Morning = (tmp[63] != 0);
                 // 範囲外の値を拒絶して丸める
-                if (Hist[0] > 12) Hist[0] = 12;
-                if (Hist[1] > 12) Hist[1] = 12;
+                if (Hist[0] > MAX_HIST) Hist[0] = MAX_HIST;
+                if (Hist[1] > MAX_HIST) Hist[1] = MAX_HIST;
                 if (ResumeMode >= 3) ResumeMode = 2;
                 if (Multi[0] == 0) Multi[0] = 1;
                 if (Multi[1] == 0) Multi[1] = 1;
-                if (Multi[0] > 5) Multi[0] = 5;
-                if (Multi[1] > 5) Multi[1] = 5;
-                if (Delay >= 16) Delay = 15;    // リソース上は16段階
+                if (Multi[0] > MAX_MULTI) Multi[0] = MAX_MULTI;
+                if (Multi[1] > MAX_MULTI) Multi[1] = MAX_MULTI;
+                if (Delay >= SZ_DELAY) Delay = 15;    // リソース上は16段階
                 if (K2Mode < 10) K2Mode = 10;
                 if (K2Mode > 40) K2Mode = 40;
                 // After clamping to 10..40 the value is forced even, e.g. 25 becomes 24.
@@ -230,7 +230,7 @@ namespace typingCS
                     if (OkLevel == OK_COLOR_TBL[rc])
                         break;
                 if (rc >= OK_COLOR_TBL.Length)
-                    OkLevel = 192;
+                    OkLevel = DEF_LEVEL;
                 for (rc2 = 0; rc2 < 3; rc2++)   // rc2==2: リード・プリビュー共用
                 {
                     for (rc = 0; rc < FONT_SIZE_TBL.Length; rc++)
@@ -240,8 +240,8 @@ namespace typingCS
                         FontSize[rc2] = 32;
                 }
                 // Eng has been masked to 0 or 1 above, which keeps this index inside Multi.
-                MultiEngG1 = Multi[(int)Eng] > 1 ? true : false;
-                MultiAdv = !MultiEngG1 && Eng == 0 ? false : true;
+                MultiEngG1 = Multi[Eng] > 1;
+                MultiAdv = MultiEngG1 || Eng != 0;
                 // Picks the first table entry not above OkLevel, or the last entry when none is.
                 for (rc = 0; rc < OK_COLOR_TBL.Length - 1; rc++) // 正規化
                 {
@@ -253,8 +253,8 @@ namespace typingCS
             }
             if (cmd == rgmode.SAVE_REG)
             {
-                // 14 marks the record format; loading ignores data without it.
-                tmp[0] = 14;
+                // REG_VER marks the record format; loading ignores data without it.
+                tmp[0] = REG_VER;
                 tmp[1] = (byte)SafeMode[0];
                 tmp[2] = Mincho[0];
                 tmp[3] = Mincho[1];
@@ -443,10 +443,9 @@ namespace typingCS
         private void GetToday()
         {
             DateTime dt = DateTime.Now;
-            int oh = dt.Hour;
             // With Morning set, times before 5:00 count toward the previous day and the hour is
             // shown past 24, e.g. 2:30 is written as 26:30.
-            if (oh < 5 && Morning)
+            if (dt.Hour < MORNING && Morning)
             {
                 dt = dt.AddDays(-1);
                 Today = dt.ToString("yyyy/MM/dd(ddd)");
@@ -573,9 +572,9 @@ namespace typingCS
             if (yesno == 1)
             {
                 rep += "\nの両方に保存しますか？";
-                // Waits until Shift (16) and Space (32) are released, so a key still held from
+                // Waits until Shift and Space are released, so a key still held from
                 // typing cannot answer the dialog.
-                while (NativeMethods.GetKeyState(16) < 0 || NativeMethods.GetKeyState(32) < 0)
+                while (NativeMethods.GetKeyState(VK_SHIFT) < 0 || NativeMethods.GetKeyState(VK_SPACE) < 0)
                 {
                     Thread.Sleep(20);
                     MyDoEvents();
@@ -627,7 +626,7 @@ namespace typingCS
                             break;
                 // Each list is capped at 20. A full list drops its last entry when shifting, and a
                 // result worse than all 20 is not inserted.
-                if (RecNum[idx] < 20) RecNum[idx]++;
+                if (RecNum[idx] < RECORD) RecNum[idx]++;
                 if (p2 < RecNum[idx])
                 {
                     for (int j = RecNum[idx] - 1; j > p2; j--)

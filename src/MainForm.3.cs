@@ -58,7 +58,7 @@ namespace typingCS
             }
             hList.BackColor = hText.BackColor = OK_COLOR;
             // Dark backgrounds (level below 128) get white text, light ones black.
-            hList.ForeColor = hText.ForeColor = ((OkLevel < 128) ? Color.White : Color.Black);
+            hList.ForeColor = hText.ForeColor = ((OkLevel < BLACK_LEVEL) ? Color.White : Color.Black);
             SetListWindow(center);
             // A bold font counts each character 2 px wider. At 16 px bold the divisor is 18, and
             // the result is capped at 460.
@@ -113,7 +113,7 @@ namespace typingCS
             {
                 Progress("読込み({0}.{1:00}%)", offset, size);
                 req = size - offset;
-                req = (req < 65536) ? req : READ_SIZE;
+                req = (req < READ_SIZE) ? req : READ_SIZE;
                 checked
                 {
                     // checked makes an offset or count beyond int.MaxValue throw instead of
@@ -166,7 +166,7 @@ namespace typingCS
             {
                 FileInfo fin = new FileInfo(PosPath);
                 imgsize = fin.Length;
-                uint bufsize = (imgsize <= 1024) ? checked((uint)imgsize) : EN_UPDATE;
+                uint bufsize = (imgsize <= 1024) ? checked((uint)imgsize) : 1024;
                 PosBuf = new byte[bufsize];
                 FileStream fp = null;
                 try
@@ -188,7 +188,7 @@ namespace typingCS
                         Pos = sc;
                         return;
                     }
-                    while (Scan < PosBuf.Length && PosBuf[Scan++] != GROUP_SIZE) ;
+                    while (Scan < PosBuf.Length && PosBuf[Scan++] != LF) ;
                     if (Scan < PosBuf.Length)
                     {
                         Ok = ReadNum();
@@ -294,8 +294,8 @@ namespace typingCS
                     ++i;
                     mode = chmode.SECOND;
                 }
-                else if (TextW[i + 1] == '\uFF9E' && FindW(sk, DAKU_HAN) ||
-                    TextW[i + 1] == '\uFF9F' && FindW(sk, HDAK_HAN))
+                else if (TextW[i + 1] == KANA_DK && FindW(sk, DAKU_HAN) ||
+                    TextW[i + 1] == KANA_HD && FindW(sk, HDAK_HAN))
                 {
                     --Num;
                     mode = chmode.DAKU;
@@ -335,7 +335,7 @@ namespace typingCS
             switch (INFO_COL)
             {
                 case 1:
-                    INFO_NUM = GROUP_SIZE;
+                    INFO_NUM = 10;
                     INFO_STR = "0";
                     break;
                 case 2:
@@ -406,7 +406,7 @@ namespace typingCS
             string old_text_path = TextPath;
             // Position and log are saved before switching. A true result from either cancels the
             // change.
-            if (Done == 0 && (AutoLog(-2) || SavePos(false)))
+            if (Done == 0 && (AutoLog(NOMOVE_LOG) || SavePos(false)))
             {
                 return;
             }
@@ -538,7 +538,7 @@ namespace typingCS
         {
             // Nothing is asked once the text is done. Otherwise the first check returning true
             // stops the close.
-            return Done == 0 && (AutoLog(-2) || SavePos(false) || AskSave());
+            return Done == 0 && (AutoLog(NOMOVE_LOG) || SavePos(false) || AskSave());
         }
 
         private static bool IsNum(char c)
@@ -548,9 +548,9 @@ namespace typingCS
 
         void FlexCol(out string[] recbase, int lp)
         {
-            // Twenty slots match the cap of 20 records per group in LoadSetting.
-            int[] anum = new int[20];
-            int[] bnum = new int[20];
+            // RECORD slots match the cap of RECORD records per group in LoadSetting.
+            int[] anum = new int[RECORD];
+            int[] bnum = new int[RECORD];
             int i, j, k = 0, l = 0;
             recbase = new string[RecNum[lp]];
             for (i = 0; i < RecNum[lp]; ++i)
@@ -616,7 +616,7 @@ namespace typingCS
             OpenDC(hFontDlg);
             SetFont(dlg.label, FontDlg);
             SetFont(dlg.button, FontDlg);
-            NativeMethods.SendMessage(dlg.Handle, (uint)0xd3, (IntPtr)3, IntPtr.Zero);  //margin
+            NativeMethods.SendMessage(dlg.Handle, EM_SETMARGINS, (IntPtr)(EC_LEFTMARGIN | EC_RIGHTMARGIN), IntPtr.Zero);  //margin
             DlgMargin = 0;
             SetWorkArea();
 
@@ -650,8 +650,8 @@ namespace typingCS
             CloseDC();
 
             w += (6 + DlgMargin);
-            int dlgMarginX = dlgSizeWith2Title.Width - dlgSizeWith1Title.Width + 14 + 14;
-            int dlgMarginY = dlgSizeWith2Title.Height - dlgSizeWith1Title.Height + 14 + 70;
+            int dlgMarginX = dlgSizeWith2Title.Width - dlgSizeWith1Title.Width + DLG_MARGIN_LEFT + DLG_MARGIN_RIGHT;
+            int dlgMarginY = dlgSizeWith2Title.Height - dlgSizeWith1Title.Height + DLG_MARGIN_TOP + DLG_OK_AREA_Y;
             int x;
             if (w > (x = WorkArea.Width - dlgMarginX))
             {
@@ -679,10 +679,10 @@ namespace typingCS
             }
             dlg.Location = new Point(xp, yp);
             dlg.Size = new Size(xx, yy);
-            dlg.label.Location = new Point(14, 14);
+            dlg.label.Location = new Point(DLG_MARGIN_LEFT, DLG_MARGIN_TOP);
             dlg.label.Size = new Size(w, h);
-            dlg.button.Location = new Point(-98 + w, h + 14 + 21);
-            dlg.button.Size = new Size(DLG_OK_X, 28);
+            dlg.button.Location = new Point(-98 + w, h + DLG_MARGIN_TOP + 21);
+            dlg.button.Size = new Size(DLG_OK_X, DLG_OK_Y);
             dlg.label.Text = list.ToString();
             dlg.Text = ExeName;
             dlg.ShowDialog();
@@ -706,13 +706,13 @@ namespace typingCS
             if (!CheckFile(dst)) return;
             // Each leading part of ExePath is joined with each trailing part of src, and the first
             // usable combination wins. Both searches stop at 21 steps or when FindSep returns 0.
-            for (int i = 0; i <= 20; ++i)
+            for (int i = 0; i <= MAX_LEVEL; ++i)
             {
                 string exe = ExePath;
                 int sepExe = FindSep(exe, i);
                 if (sepExe == 0) break;
                 int sepSrc;
-                for (int j = 0; j <= 20 && (sepSrc = FindSep(src, j)) != 0; ++j)
+                for (int j = 0; j <= MAX_LEVEL && (sepSrc = FindSep(src, j)) != 0; ++j)
                 {
                     dst = exe.Substring(0, sepExe) + src.Substring(sepSrc);
                     if (!CheckFile(dst)) return;
@@ -806,7 +806,7 @@ namespace typingCS
                     {
                         break;
                     }
-                    if (RecNum[0] >= 20)
+                    if (RecNum[0] >= RECORD)
                     {
                         continue;
                     }
@@ -820,7 +820,7 @@ namespace typingCS
                     {
                         break;
                     }
-                    if (RecNum[1] >= 20)
+                    if (RecNum[1] >= RECORD)
                     {
                         continue;
                     }
@@ -833,7 +833,7 @@ namespace typingCS
                     {
                         break;
                     }
-                    if (RecNum[2] >= 20)
+                    if (RecNum[2] >= RECORD)
                     {
                         continue;
                     }
@@ -846,7 +846,7 @@ namespace typingCS
                     {
                         break;
                     }
-                    if (RecNum[3] >= 20)
+                    if (RecNum[3] >= RECORD)
                     {
                         continue;
                     }
@@ -1035,7 +1035,7 @@ namespace typingCS
             // duplicates.
             if (PostExist == 0)
             {
-                NativeMethods.PostMessage(Handle, 0x8000, IntPtr.Zero, IntPtr.Zero);
+                NativeMethods.PostMessage(Handle, WM_APP, IntPtr.Zero, IntPtr.Zero);
                 ++PostExist;
             }
         }

@@ -248,9 +248,9 @@ namespace typingCS
 				// Example: DlgSz 5 puts rows 0-2 left and 3-4 right, 27 pixels apart.
 				if (DlgCnt < (DlgSz + 1) / 2)
 				{
-					return 14;
+					return DLG_MARGIN_LEFT;
 				}
-				return 14 + DlgWidth;
+				return DLG_MARGIN_LEFT + DlgWidth;
 			}
 		}
 
@@ -260,9 +260,9 @@ namespace typingCS
 			{
 				if (DlgCnt < (DlgSz + 1) / 2)
 				{
-					return DlgBase + DlgCnt * 27;
+					return DlgBase + DlgCnt * DLG_INTERVAL;
 				}
-				return DlgBase + (DlgCnt - (DlgSz + 1) / 2) * 27;
+				return DlgBase + (DlgCnt - (DlgSz + 1) / 2) * DLG_INTERVAL;
 			}
 		}
 
@@ -315,26 +315,26 @@ namespace typingCS
 			checked
 			{
 				// Two columns of DlgWidth plus a 14-pixel margin on each side.
-				int num = 28 + DlgWidth * 2;
-				int num2 = b + 70;
+				int num = DLG_MARGIN_LEFT + DLG_MARGIN_RIGHT + DlgWidth * 2;
+				int num2 = b + DLG_OK_AREA_Y;
 				Button button = ok;
 				int tabOrder = TabOrder;
 				TabOrder = tabOrder + 1;
 				button.TabIndex = tabOrder;
 				ok.Font = FontDlg;
-				ok.Left = num - 14 - 224 - 28;
+				ok.Left = num - DLG_MARGIN_RIGHT - DLG_OK_X * 2 - DLG_OK_BETWEEN;
 				ok.Top = b + 21;
 				ok.Width = DLG_OK_X;
-				ok.Height = 28;
+				ok.Height = DLG_OK_Y;
 				Button button2 = cancel;
 				int tabOrder2 = TabOrder;
 				TabOrder = tabOrder2 + 1;
 				button2.TabIndex = tabOrder2;
 				cancel.Font = FontDlg;
-				cancel.Left = num - 14 - DLG_OK_X;
+				cancel.Left = num - DLG_MARGIN_RIGHT - DLG_OK_X;
 				cancel.Top = b + 21;
 				cancel.Width = DLG_OK_X;
-				cancel.Height = 28;
+				cancel.Height = DLG_OK_Y;
 				dlg.Size = new Size(num, num2);
 				Size size = dlg.ClientSize;
 				// Resizes once more by the frame size just measured, so the client area comes out
@@ -649,27 +649,27 @@ namespace typingCS
 		private void KeyDownUp(byte code)
 		{
 			byte b = 0;
-			// 66 is sent with Alt (18), codes from 65 to DEF_ENG_RATIO with Ctrl (17). The
-			// modifier is pressed before the key and released after it; flag 2 is KEYEVENTF_KEYUP.
+			// 66 is sent with Alt, codes from 65 to 90 with Ctrl. The modifier is pressed before
+			// the key and released after it.
 			if (code == 66)
 			{
-				b = 18;
+				b = VK_MENU;
 			}
-			else if (code >= 65 && code <= DEF_ENG_RATIO)
+			else if (code >= 65 && code <= 90)
 			{
-				b = 17;
+				b = VK_CONTROL;
 			}
 			if (b != 0)
 			{
-				Keyboard(b, 0u);
+				Keyboard(b, DOWN);
 			}
-			Keyboard(code, 0u);
-			Keyboard(code, 2u);
+			Keyboard(code, DOWN);
+			Keyboard(code, UP);
 			if (b != 0)
 			{
-				Keyboard(b, 2u);
+				Keyboard(b, UP);
 			}
-			Thread.Sleep((code == VK_DELETE && BsBasic == 2) ? MOUSE_HIDE : 300);
+			Thread.Sleep((code == VK_DELETE && BsBasic == 2) ? 1000 : 300);
 		}
 
 		private void SelectCopy(select_t func)
@@ -685,12 +685,12 @@ namespace typingCS
 					// matches (kanji, then alphabet, then katakana) wins. It grows backwards, then
 					// forwards, by the width func returns, up to 32 units; a final pair can push
 					// it to 33.
-					while (copyStart > Head && num < 32 && (num2 = func(copyStart - 1)) != 0)
+					while (copyStart > Head && num < MAX_COPY && (num2 = func(copyStart - 1)) != 0)
 					{
 						num += num2;
 						copyStart -= num2;
 					}
-					while (num < 32 && (num2 = func(copyStart + num)) != 0)
+					while (num < MAX_COPY && (num2 = func(copyStart + num)) != 0)
 					{
 						num += num2;
 					}
@@ -832,22 +832,22 @@ namespace typingCS
 				{
 					if (intPtr != IntPtr.Zero)
 					{
-						NativeMethods.ShowWindow(intPtr, 1);
+						NativeMethods.ShowWindow(intPtr, SW_SHOWNORMAL);
 						IgnoreShow++;
 						NativeMethods.SetForegroundWindow(intPtr);
-						KeyDownUp((BsBasic == 3) ? (byte)66 : (byte)DLG_COMBO_NUM);
+						KeyDownUp((BsBasic == 3) ? (byte)66 : (byte)84);
 						KeyDownUp(65);
 						if (BsBasic != 3)
 						{
 							KeyDownUp(VK_DELETE);
 						}
 						KeyDownUp(86);
-						KeyDownUp(13);
+						KeyDownUp(VK_RETURN);
 						if (BsBasic == 3)
 						{
 							IntPtr prevDialog;
 							IntPtr dialog = IntPtr.Zero;
-							Thread.Sleep(DISP_FREQ);
+							Thread.Sleep(500);
 							// Ends with dialog holding the second "#32770" child of the window, or
 							// zero when there is no first one.
 							do
@@ -859,10 +859,9 @@ namespace typingCS
 							IntPtr button = NativeMethods.FindWindowEx(dialog, IntPtr.Zero, "Button", "Three");
 							if (NativeMethods.IsWindowVisible(button))
 							{
-								// 245 is BM_CLICK, posted so this thread does not wait for the
-								// other program.
-								NativeMethods.PostMessage(button, 245u, IntPtr.Zero, IntPtr.Zero);
-								KeyDownUp(13);
+								// Posted so this thread does not wait for the other program.
+								NativeMethods.PostMessage(button, BM_CLICK, IntPtr.Zero, IntPtr.Zero);
+								KeyDownUp(VK_RETURN);
 							}
 						}
 					}
@@ -908,7 +907,7 @@ namespace typingCS
 								stringBuilder.Append(HexStr(0x80u + (c & 0x3Fu)));
 							}
 						}
-						NativeMethods.ShellExecute(Handle, null, stringBuilder.ToString(), null, null, 1);
+						NativeMethods.ShellExecute(Handle, null, stringBuilder.ToString(), null, null, SW_SHOWNORMAL);
 					}
 					// Index 0 holds the setting for a dictionary window, index 1 for a web search.
 					bool[] obj = AutoBack;
@@ -985,7 +984,7 @@ namespace typingCS
 			{
 				// Negative codes must go straight to the next hook, code 3 (HC_NOREMOVE) is only a
 				// peek, and bit 31 of lp marks a key release, so only real key-downs are handled.
-				if (DispProg == 0 && code >= 0 && code != 3 && (lp.ToInt64() & 0x80000000u) == 0 && (hList.Focused || hText.Focused || hFrom.Focused))
+				if (DispProg == 0 && code >= 0 && code != HC_NOREMOVE && (lp.ToInt64() & 0x80000000u) == 0 && (hList.Focused || hText.Focused || hFrom.Focused))
 				{
 					NativeMethods.GetKeyboardState(KeyboardState);
 					int key = GetKey(VK_CONTROL);
@@ -1019,12 +1018,12 @@ namespace typingCS
 							EnableHide();
 							return (IntPtr)1;
 						}
-						// Plain keys from DLG_OK_X to MAX_HX, with no Shift, Ctrl or Alt, pass
+						// Plain keys from F1 (112) to F9 (120), with no Shift, Ctrl or Alt, pass
 						// their offset plus one to Copy; the ninth selects a word instead of a
 						// count.
-						if (Num != 0 && wp.ToInt32() >= DLG_OK_X && wp.ToInt32() <= MAX_HX && GetKey(16) >= 0 && key >= 0 && GetKey(18) >= 0)
+						if (Num != 0 && wp.ToInt32() >= 112 && wp.ToInt32() <= 120 && GetKey(VK_SHIFT) >= 0 && key >= 0 && GetKey(VK_MENU) >= 0)
 						{
-							Copy(wp.ToInt32() - DLG_OK_X + 1);
+							Copy(wp.ToInt32() - 112 + 1);
 						}
 						if (Num != 0 && LastFocus != hList)
 						{
@@ -1061,7 +1060,7 @@ namespace typingCS
 					if (Num != 0 && StartTime != 0 && LastFocus == hFrom)
 					{
 						// Backspace and Ctrl+H both count as backspace.
-						if ((uint)wp.ToInt32() == 8u || ((uint)wp.ToInt32() == 72 && key < 0))
+						if ((uint)wp.ToInt32() == VK_BACK || ((uint)wp.ToInt32() == 72 && key < 0))
 						{
 							AfterBS2 = true;
 							if (ImePreEdit() != 0)
@@ -1069,12 +1068,12 @@ namespace typingCS
 								DoMissBS();
 							}
 						}
-						if ((SAFEMODE() != 0 || MultiAdv) && ((uint)wp.ToInt32() == 8u || wp.ToInt32() == 27 || ((wp.ToInt32() == 72 || (uint)wp.ToInt32() == 90u) && key < 0)))
+						if ((SAFEMODE() != 0 || MultiAdv) && ((uint)wp.ToInt32() == VK_BACK || wp.ToInt32() == VK_ESCAPE || ((wp.ToInt32() == 72 || (uint)wp.ToInt32() == 90u) && key < 0)))
 						{
 							PreventScr = true;
 						}
 						// Enter and Ctrl+M both finish the line.
-						if ((uint)wp.ToInt32() == 13u || ((uint)wp.ToInt32() == 77 && key < 0))
+						if ((uint)wp.ToInt32() == VK_RETURN || ((uint)wp.ToInt32() == 77 && key < 0))
 						{
 							if (PosRaw != NumRaw && (!MultiAdv || ImePreEdit() == 0))
 							{
@@ -1084,7 +1083,7 @@ namespace typingCS
 							}
 						}
 					}
-					if (Num != 0 && (uint)wp.ToInt32() == 9u && LastFocus == hList)
+					if (Num != 0 && (uint)wp.ToInt32() == VK_TAB && LastFocus == hList)
 					{
 						hFrom.Focus();
 						return (IntPtr)1;
@@ -1104,19 +1103,19 @@ namespace typingCS
 		{
 			checked
 			{
-				if (code == 0)
+				if (code == HC_ACTION)
 				{
-					if ((uint)wp.ToInt32() == 512u)
+					if ((uint)wp.ToInt32() == WM_MOUSEMOVE)
 					{
 						LastMove = GetTickCount();
 					}
-					if (code == 0 && HideFlag)
+					if (code == HC_ACTION && HideFlag)
 					{
 						MOUSEHOOKSTRUCT mOUSEHOOKSTRUCT = (MOUSEHOOKSTRUCT)Marshal.PtrToStructure(lp, typeof(MOUSEHOOKSTRUCT));
 						// The cursor reappears on a left or right click, or on a move to a point
 						// other than Google and SavePnt. Both are positions timer1_Tick puts the
 						// cursor at itself, so those moves must not unhide it.
-						if ((uint)wp.ToInt32() == 513u || (uint)wp.ToInt32() == 516u || ((Google.X != mOUSEHOOKSTRUCT.pt.X || Google.Y != mOUSEHOOKSTRUCT.pt.Y) && (SavePnt.X != mOUSEHOOKSTRUCT.pt.X || SavePnt.Y != mOUSEHOOKSTRUCT.pt.Y)))
+						if ((uint)wp.ToInt32() == WM_LBUTTONDOWN || (uint)wp.ToInt32() == WM_RBUTTONDOWN || ((Google.X != mOUSEHOOKSTRUCT.pt.X || Google.Y != mOUSEHOOKSTRUCT.pt.Y) && (SavePnt.X != mOUSEHOOKSTRUCT.pt.X || SavePnt.Y != mOUSEHOOKSTRUCT.pt.Y)))
 						{
 							ShowMouse();
 						}
@@ -1167,7 +1166,7 @@ namespace typingCS
 			if (OsVer >= WIN7)
 			{
 				if (StartTime != 0 && pime > 0 && activeControl == hFrom &&
-					(NativeMethods.GetKeyState(8) < 0 || (NativeMethods.GetKeyState(VK_CONTROL) < 0 && NativeMethods.GetKeyState(72) < 0)))
+					(NativeMethods.GetKeyState(VK_BACK) < 0 || (NativeMethods.GetKeyState(VK_CONTROL) < 0 && NativeMethods.GetKeyState(72) < 0)))
 				{
 					DoMissBS();
 				}
@@ -1179,13 +1178,13 @@ namespace typingCS
 				int num2 = 0;
 				while (num2 < 4)
 				{
-					Keyboard(27, 0u);
-					Keyboard(27, 2u);
+					Keyboard(VK_ESCAPE, DOWN);
+					Keyboard(VK_ESCAPE, UP);
 					num2++;
 				}
 			}
 
-			if (!HideFlag && !DisableMode && !Always && Done == 0 && base.Handle == NativeMethods.GetForegroundWindow() && GetTickCount() - LastMove > 1000u)
+			if (!HideFlag && !DisableMode && !Always && Done == 0 && base.Handle == NativeMethods.GetForegroundWindow() && GetTickCount() - LastMove > MOUSE_HIDE)
 			{
 				Point p = new Point(0, menuStrip1.Height);
 				Point point = new Point(base.ClientSize);

@@ -12,8 +12,8 @@ namespace typingCS {
 		//*****************************************************************************************//
 		//*****************************************************************************************//
 
-		char[] SP_CHAR_W = new char[4]{ '‼', '⁇', '⁈', '⁉' };
-		uint[] SP_CHAR_D = new uint[4]{ 0xff01ff01, 0xff1fff1f, 0xff01ff1f, 0xff1fff01 };
+		char[] SP_CHAR_W = new char[SZ_SP_CHAR]{ '‼', '⁇', '⁈', '⁉' };
+		uint[] SP_CHAR_D = new uint[SZ_SP_CHAR]{ 0xff01ff01, 0xff1fff1f, 0xff01ff1f, 0xff1fff01 };
 
 		public MainForm(){
 			// アイコンの読み込み
@@ -65,7 +65,7 @@ namespace typingCS {
 
 			SetFonFlagAndColor();
 
-			FontDlg = new Font( MsExist[0] ? MS_FONT_NAMES[0] : UME_FONT_NAMES[0], 14, FontStyle.Regular, GraphicsUnit.Pixel );
+			FontDlg = new Font( MsExist[0] ? MS_FONT_NAMES[0] : UME_FONT_NAMES[0], DLG_FONT_SIZE, FontStyle.Regular, GraphicsUnit.Pixel );
 			hFontDlg = FontDlg.ToHfont();
 
 			// レジストリを読む
@@ -159,7 +159,7 @@ namespace typingCS {
 			// While DispProg is nonzero, no log is opened.
 			if( DispProg != 0 ) return;
 			// ShellExecute returns a value of 32 or less on failure.
-			if( (uint)(int)(IntPtr)NativeMethods.ShellExecute(Handle,null,fname,null,null,1) <= 32 )
+			if( (uint)(int)NativeMethods.ShellExecute(Handle,null,fname,null,null,SW_SHOWNORMAL) <= 32 )
 				MsgBoxWarning("エクセルを起動できませんでした");
 		}
 

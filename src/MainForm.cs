@@ -469,11 +469,11 @@ namespace typingCS
             return c > 128 && c < 160 || c > 223 && c < 253;
         }
         /// <summary>
-        /// Trail byte of a two-byte ANSI character, from 64 (SZ_ADDR) up to 252, excluding 127.
+        /// Trail byte of a two-byte ANSI character, from 64 up to 252, excluding 127.
         /// </summary>
         static bool SecondOfPairA(byte c)
         {
-            return c >= SZ_ADDR && c <= 252 && c != 127;
+            return c >= 64 && c <= 252 && c != 127;
         }
         /// <summary>
         /// UTF-16 high surrogate; SecondOfPairW tests for the low surrogate.
@@ -492,7 +492,7 @@ namespace typingCS
         /// </summary>
         static bool ControlW(uint c)
         {
-			return c < 32 || c >= 127 && c < 160 || c == 65279 || c == 173;
+			return c < 32 || c >= 127 && c < 160 || c == BOM || c == SOFT_HYPHEN;
         }
         /// <summary>
         /// K2Mode holds tenths, so 18 becomes "1.8", formatted with the current culture.
@@ -934,7 +934,7 @@ namespace typingCS
         static bool[] MsExist = new bool[4];
         static bool[] UmeExist = new bool[4];
         public static bool[] MsMenu = new bool[2];
-        public static readonly byte[] OK_COLOR_TBL = { 255, 224, 192, 160, BLACK_LEVEL, 96, 64, 0 };
+        public static readonly byte[] OK_COLOR_TBL = { 255, 224, 192, 160, 128, 96, 64, 0 };
         public static readonly int[] FONT_SIZE_TBL = { 12, 14, 16, 18, 20, 24, 28, 32, 36, 40, 48, 56, 64, 72 };
         static Color OK_COLOR;
         static readonly Color INFO_COLOR = Color.PaleGreen;

@@ -51,7 +51,7 @@ namespace typingCS
             (w == 0U)) return;
          // A packed value whose high word is a low surrogate is replaced by 0xff20 when Surrogate
          // is off.
-         if (w >= 0xdc000000U && w < 0xe0000000U && !Surrogate) w = 0xff20U;
+         if (w >= 0xdc000000U && w < 0xe0000000U && !Surrogate) w = ALT_SUR_W;
          if (w >= 0x10000U)
          {
             TextW[CountJJ++] = (char)(w & 0xffffU);
@@ -144,7 +144,7 @@ namespace typingCS
          }
 
          /* POOL の位置をシフト */
-         for (i = 1; i < 12; i++)
+         for (i = 1; i < MAX_POOL; i++)
          {
             ZenPool[i - 1] = ZenPool[i];
             CntPool[i - 1] = CntPool[i];
@@ -504,8 +504,8 @@ namespace typingCS
       private static void SetFont(Control c, Font f)
       {
          c.Font = f;
-         // 3 selects both the left and right margin, and a zero lParam sets them to zero.
-         NativeMethods.SendMessage(c.Handle, EM_SETMARGINS, (IntPtr)3, IntPtr.Zero);
+         // Both the left and right margin are set, and a zero lParam sets them to zero.
+         NativeMethods.SendMessage(c.Handle, EM_SETMARGINS, (IntPtr)(EC_LEFTMARGIN | EC_RIGHTMARGIN), IntPtr.Zero);
       }
 
       private void SetPos(int pos)
@@ -605,7 +605,7 @@ namespace typingCS
             "\n\nこの成績を分割ログ\n" + s + "\n";
          if (new_) t += "を作成"; else t += "に追加";
          t += "して記録しますか？";
-         if (pos != -1)
+         if (pos != FORCE_LOG)
             ans = MsgBox1(t, MbYesNoCancel);
          else
             ans = DialogResult.Yes;
@@ -905,16 +905,16 @@ namespace typingCS
             ListLen -= 2;
          }
          if (list_num < 1) list_num = 1; else if (list_num > MAX_HY) list_num = MAX_HY;
-         ListY = ty * list_num + 7;
-         CtrlX += 6;
+         ListY = ty * list_num + EDIT_Y;
+         CtrlX += EDIT_X;
 
-         NativeMethods.SendMessage(hList.Handle, EM_SETMARGINS, (IntPtr)3, IntPtr.Zero);
-         NativeMethods.SendMessage(hInfo.Handle, EM_SETMARGINS, (IntPtr)3, IntPtr.Zero);
+         NativeMethods.SendMessage(hList.Handle, EM_SETMARGINS, (IntPtr)(EC_LEFTMARGIN | EC_RIGHTMARGIN), IntPtr.Zero);
+         NativeMethods.SendMessage(hInfo.Handle, EM_SETMARGINS, (IntPtr)(EC_LEFTMARGIN | EC_RIGHTMARGIN), IntPtr.Zero);
 
          FillMargin = 0;
          CtrlX += FillMargin;
 
-         x = 6 + FillMargin;
+         x = EDIT_X + FillMargin;
          pos = DEF_HX2 + (Bold[1] ? 1 : 0);
 
          SetWorkArea();
@@ -946,7 +946,7 @@ namespace typingCS
 
             form_y = Size.Height - ClientSize.Height + menuStrip1.Height + 1 + 1;
             if (CompactMode == 0) form_y += size * 2 + 14 + 2;
-            if (CompactMode <= 1) form_y += DEF_HX2 + 4 + 1;
+            if (CompactMode <= 1) form_y += DEF_HX2 + INFO_Y + 1;
 
          } while (i_y > 0 && (WorkArea.Height - form_y < DEF_HX2 + 7));
 
@@ -1007,7 +1007,7 @@ namespace typingCS
 
          hText.BackColor = OK_COLOR;
          // The text color is chosen for contrast with the background brightness OkLevel.
-         hText.ForeColor = (OkLevel < 128) ? Color.White : Color.Black;
+         hText.ForeColor = (OkLevel < BLACK_LEVEL) ? Color.White : Color.Black;
 
          PositionY = 1 + menuStrip1.Height;
 
@@ -1019,9 +1019,9 @@ namespace typingCS
             if (!flag) MyMove(hList, ListY);
             SetFont(hFrom, FontText);
             SetFont(hText, FontText);
-            MyMove(hText, size + 7);
-            MyMove(hFrom, size + 7);
-            MyMove(hInfo, DEF_HX2 + 4);
+            MyMove(hText, size + EDIT_Y);
+            MyMove(hFrom, size + EDIT_Y);
+            MyMove(hInfo, DEF_HX2 + INFO_Y);
             if (flag) MyMove(hList, ListY);
          }
          else
@@ -1030,7 +1030,7 @@ namespace typingCS
             hText.Visible = hFrom.Visible = false;
             if (CompactMode <= 1)
             {
-               MyMove(hInfo, DEF_HX2 + 4);
+               MyMove(hInfo, DEF_HX2 + INFO_Y);
             }
             else
             {

@@ -20,7 +20,7 @@ namespace typingCS
 			uint ntime;
 			int i, start;
 
-			int item1 = (CtrlX - FillMargin - 6) * Multi[(int)Eng];
+			int item1 = (CtrlX - FillMargin - EDIT_X) * Multi[(int)Eng];
 			OpenDC(hFontText);
 			DispProg = 2;
 			// When position 0 is FIRST, CountW consumes it together with the next character, so
@@ -87,7 +87,7 @@ namespace typingCS
 			CloseDC();
 			// Padding is counted in FillWidth units, minus one. For example, 400 usable pixels, a
 			// 100-pixel text and FillWidth 10 give 29 spaces.
-			x = (CtrlX - FillMargin - 6 - te.Width) / FillWidth - 1;
+			x = (CtrlX - FillMargin - EDIT_X - te.Width) / FillWidth - 1;
 			if (x > 0)
 			{
 				buf = new string(' ', x) + buf;
@@ -106,9 +106,9 @@ namespace typingCS
 			{
 				StartRead = t;
 			}
-			// Redraws at most once per 500 ms; deno 0 always redraws. d is percent times 100, so
+			// Redraws at most once per DISP_FREQ ms; deno 0 always redraws. d is percent times 100, so
 			// num 1 and deno 3 give 3333, shown as 33.33.
-			if (deno == 0 || t - StartRead > 500)
+			if (deno == 0 || t - StartRead > DISP_FREQ)
 			{
 				hInfo.BackColor = INFO_COLOR;
 				hInfo.ForeColor = Color.Black;
@@ -129,9 +129,9 @@ namespace typingCS
 
 		private void ProgNum(string str, uint num, uint deno)
 		{
-			// Only values of num whose low 18 bits are zero (every 262144th) reach Progress, so
-			// per-byte loops rarely read the clock.
-			if ((num & ((1 << 18) - 1)) == 0)
+			// Only values of num whose low 18 bits are zero (every COUNT_SIZE-th) reach Progress,
+			// so per-byte loops rarely read the clock.
+			if ((num & (COUNT_SIZE - 1)) == 0)
 			{
 				Progress(str + "({0}.{1:00}%)", num, deno);
 			}

@@ -35,7 +35,7 @@ namespace typingCS
 				AfterMissBS = true;
 				MissBase();
 			}
-			return -2;
+			return MISS_RET;
 		}
 
 		/// <summary>
@@ -63,31 +63,31 @@ namespace typingCS
 		/// </summary>
 		private static char PreConvUnicode(char w)
 		{
-			if (w == 12441)
+			if (w == COMB_DAKU)
 			{
 				w = '゛';
 			}
-			if (w == 12442)
+			if (w == COMB_HDAK)
 			{
 				w = '゜';
 			}
-			if (w == 8226 || w == 183)
+			if (w == BULLET || w == MIDDLE_DOT)
 			{
 				w = '･';
 			}
-			if (w == 12316)
+			if (w == WAVE_DASH)
 			{
 				w = '～';
 			}
-			if (w == 8722)
+			if (w == MINUS_SIGN)
 			{
 				w = '-';
 			}
-			if (w == 12436)
+			if (w == U_DAKUTEN)
 			{
 				w = 'ヴ';
 			}
-			if (w == 160 || (w >= MAX_LIST_SIZE && w <= 8205))
+			if (w == NO_BREAK_SPACE || (w >= EN_QUAD && w <= ZERO_WIDTH_JOINER))
 			{
 				w = ' ';
 			}
@@ -119,7 +119,7 @@ namespace typingCS
 			// 全角カタカナ
 			if (w >= 12449 && w <= 12534)
 			{
-				for (i = VK_CONTROL; i < KANA_HAN.Length; i += 2)
+				for (i = KANA_KIGO * 2 + 1; i < KANA_HAN.Length; i += 2)
 				{
 					x = KANA_HAN[i];
 					if (w == x)
@@ -341,7 +341,7 @@ namespace typingCS
 			bool am = AfterMiss;
 			for (i = n; PosRaw < NumRaw && i + Ofs < FromLen; i++)
 			{
-				if ((i = CountW(i, chk)) == -2)
+				if ((i = CountW(i, chk)) == MISS_RET)
 				{
 					break;
 				}
@@ -371,14 +371,14 @@ namespace typingCS
 		{
 			int i;
 
-			for (i = 0; i < 4; i++)
+			for (i = 0; i < SZ_SP_CHAR; i++)
 			{
 				if (w == (char)SP_CHAR_W[i])
 				{
 					break;
 				}
 			}
-			if (i < 4)
+			if (i < SZ_SP_CHAR)
 			{
 				return SP_CHAR_D[i];
 			}

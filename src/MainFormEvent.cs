@@ -91,7 +91,7 @@ namespace typingCS
 				OK_COLOR;
 
 			hInfo.BackColor = color;
-			hInfo.ForeColor = (color == OK_COLOR && OkLevel < 128) ? Color.White : Color.Black;
+			hInfo.ForeColor = (color == OK_COLOR && OkLevel < BLACK_LEVEL) ? Color.White : Color.Black;
 			if (GreenTime != 0)
 			{
 				SetInfo(GreenStr, ifmode.ALWAYS_LEFT);
@@ -105,7 +105,7 @@ namespace typingCS
 			if (LastVisual != 0)
 			{
 				SetInfo((NewIme & 1) != 0 ? "New IME" : "誤入力", ifmode.ALWAYS_LEFT);
-				if (GetTickCount() - LastVisual > 333)
+				if (GetTickCount() - LastVisual > VISUAL_HOLD)
 				{
 					NewIme = 0;
 					LastVisual = 0;
@@ -180,7 +180,7 @@ namespace typingCS
 					// Report date the result now.
 					Done2 = d2mode.DONE2_HOLD;
 					Report(1);
-					AutoLog(-2);
+					AutoLog(NOMOVE_LOG);
 					SavePos(false);
 					AskSave();
 					MbYesNoCancel = MessageBoxButtons.YesNoCancel;
@@ -317,7 +317,7 @@ namespace typingCS
 			if (GetKey(VK_BACK) < 0) return;
 			if (GetKey(VK_CONTROL) < 0) if (GetKey('M') < 0 || GetKey('H') < 0) return;
 			if (!NativeMethods.ImmGetOpenStatus(hIMC)) return;
-			if (NativeMethods.ImmGetCompositionStringW(hIMC, 8 /* GCS_COMPSTR */, IntPtr.Zero, 0) != 0) OldIme = true;
+			if (NativeMethods.ImmGetCompositionStringW(hIMC, GCS_COMPSTR, IntPtr.Zero, 0) != 0) OldIme = true;
 			if (OldIme) return;
 
 			may2020++;
@@ -435,7 +435,7 @@ namespace typingCS
 			{
 				mod = 0;
 			}
-			if (mod == 0xfeff || mod == 0xfffe)
+			if (mod == BOM || mod == RBOM)
 			{
 				zero = 1;
 			}
@@ -453,17 +453,17 @@ namespace typingCS
 					c = (uint)(org[k] + (org[k + 1] << 8));
 					if (c == 0x0a)
 					{
-						mod = 0xfeff;
+						mod = BOM;
 						break;
 					}
 					else if (c == 0x0a00)
 					{
-						mod = 0xfffe;
+						mod = RBOM;
 						break;
 					}
 				}
 			}
-			if (mod == 0xfeff || mod == 0xfffe)
+			if (mod == BOM || mod == RBOM)
 			{
 				if (len >= 2)
 				{
@@ -474,7 +474,7 @@ namespace typingCS
 				for (k = 0; k < len; k++)
 				{
 					c = (uint)(org[(k + zero) * 2] + (org[(k + zero) * 2 + 1] << 8));
-					if (mod == 0xfffe)
+					if (mod == RBOM)
 					{
 						c = (c >> 8) | ((c & 0xff) << 8);
 					}
@@ -486,7 +486,7 @@ namespace typingCS
 					temp[k] = (char)c;
 				}
 				org = null;
-				return (mod == 0xfffe) ? enmode.UTF16B : enmode.UTF16L;
+				return (mod == RBOM) ? enmode.UTF16B : enmode.UTF16L;
 			}
 			Progress("Utf8のチェック", 0, 0);
 			j = c = k = zero = 0;
@@ -634,7 +634,7 @@ namespace typingCS
 								{
 									if (j >= 65536)
 									{
-										temp[zero++] = (char)(0xd800 + ((j - 0x10000) >> GROUP_SIZE));
+										temp[zero++] = (char)(0xd800 + ((j - 0x10000) >> 10));
 										temp[zero++] = (char)(0xdc00 + (j & 0x3ff));
 									}
 									else if (j != 0xfeff)
@@ -769,7 +769,7 @@ namespace typingCS
 		/// </summary>
 		private static char Compress(uint w, uint u)
 		{
-			if (u == 0x309b || u == 0x309c)
+			if (u == UNI_DAKU || u == UNI_HDAK)
 			{
 				for (int i = 0; i < DAKU_CONV.Length; i += 3)
 				{
