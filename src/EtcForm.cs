@@ -91,77 +91,77 @@ namespace typingCS
 			MainForm.DlgBase = MainForm.DLG_MARGIN_TOP;
 			MainForm.DlgCombo = MainForm.DLG_COMBO_NUM;
 			MainForm.DlgCnt = 0;
-			int num = 0;
+			int i = 0;
 			// Hold choices run from basic to basic+17, so a stored hold value maps to combo index
 			// hold - basic.
 			if (MainForm.AutoBackMode)
 			{
-				num = 0;
-				while (num < MainForm.MAX_HOLD)
+				i = 0;
+				while (i < MainForm.MAX_HOLD)
 				{
-					checked { this.HoldCombo.Items.Add((this.basic + num).ToString()); }
-					checked { ++num; }
+					checked { this.HoldCombo.Items.Add((this.basic + i).ToString()); }
+					checked { ++i; }
 				}
 			}
-			num = 0;
-			while (num < ENG_RATIO_TBL.Length)
+			i = 0;
+			while (i < ENG_RATIO_TBL.Length)
 			{
-				this.EngCombo.Items.Add(ENG_RATIO_TBL[num].ToString());
-				checked { ++num; }
+				this.EngCombo.Items.Add(ENG_RATIO_TBL[i].ToString());
+				checked { ++i; }
 			}
-			num = 0;
+			i = 0;
 			// The search stops one short of the end. A ratio not found in the table selects the
 			// last entry instead of running past the array.
-			while (num < checked(unchecked(ENG_RATIO_TBL.Length) - 1))
+			while (i < checked(ENG_RATIO_TBL.Length - 1))
 			{
-				if (ENG_RATIO_TBL[num] == this.ratio)
+				if (ENG_RATIO_TBL[i] == this.ratio)
 				{
 					break;
 				}
-				checked { ++num; }
+				checked { ++i; }
 			}
-			this.EngCombo.SelectedIndex = num;
-			num = 0;
-			while (num < MainForm.SZ_HIST)
+			this.EngCombo.SelectedIndex = i;
+			i = 0;
+			while (i < MainForm.SZ_HIST)
 			{
-				this.HistCombo.Items.Add(num.ToString());
-				checked { ++num; }
+				this.HistCombo.Items.Add(i.ToString());
+				checked { ++i; }
 			}
 			// hist, rightz, del, word, swap and multi keep one value per eng (0 or 1). The
 			// controls always show the slot for the current eng.
 			this.HistCombo.SelectedIndex = (int)this.hist[(int)this.eng];
-			num = 0;
-			while (num < MainForm.OK_COLOR_TBL.Length)
+			i = 0;
+			while (i < MainForm.OK_COLOR_TBL.Length)
 			{
-				this.ColorCombo.Items.Add(MainForm.OK_COLOR_TBL[num].ToString());
-				checked { ++num; }
+				this.ColorCombo.Items.Add(MainForm.OK_COLOR_TBL[i].ToString());
+				checked { ++i; }
 			}
-			num = 0;
+			i = 0;
 			// As with the ratio search, a colour not in the table falls back to the last entry.
-			while (num < checked(unchecked(MainForm.OK_COLOR_TBL.Length) - 1))
+			while (i < checked(MainForm.OK_COLOR_TBL.Length - 1))
 			{
-				if (MainForm.OK_COLOR_TBL[num] == this.color)
+				if (MainForm.OK_COLOR_TBL[i] == this.color)
 				{
 					break;
 				}
-				checked { ++num; }
+				checked { ++i; }
 			}
 			this.ColorCombo.ItemHeight = 0x10;
-			this.ColorCombo.SelectedIndex = num;
-			num = 0;
-			while (num < MainForm.SZ_K2)
+			this.ColorCombo.SelectedIndex = i;
+			i = 0;
+			while (i < MainForm.SZ_K2)
 			{
 				// Index i shows (10 + 2i) / 10, so 16 items cover 1.0 to 4.0. k2 is stored as ten
 				// times the multiplier: k2 = 14 gives index 2, shown as "1.4".
-				this.K2Combo.Items.Add((((double)(10 + num * 2)) / 10.0).ToString("0.0"));
-				checked { ++num; }
+				this.K2Combo.Items.Add((((double)(10 + i * 2)) / 10.0).ToString("0.0"));
+				checked { ++i; }
 			}
 			this.K2Combo.SelectedIndex = checked(this.k2 - 10) / 2;
-			num = 1;
-			while (num <= MainForm.MAX_MULTI)
+			i = 1;
+			while (i <= MainForm.MAX_MULTI)
 			{
-				this.MultiCombo.Items.Add(num.ToString());
-				checked { ++num; }
+				this.MultiCombo.Items.Add(i.ToString());
+				checked { ++i; }
 			}
 			// Multi holds a line count of 1 to 5, so the combo index is the count minus one.
 			this.MultiCombo.SelectedIndex = checked(this.multi[(int)this.eng] - 1);
@@ -248,9 +248,9 @@ namespace typingCS
 				this.DelayCombo.Visible = true;
 				// Delay index i means i tenths of a second, from 0.0 to 1.5. Index 5 is "0.5", and
 				// delay stores the index itself.
-				for (num = 0; num < MainForm.SZ_DELAY; num = checked(num + 1))
+				for (i = 0; i < MainForm.SZ_DELAY; i = checked(i + 1))
 				{
-					this.DelayCombo.Items.Add((((double)num) / 10.0).ToString("0.0"));
+					this.DelayCombo.Items.Add((((double)i) / 10.0).ToString("0.0"));
 				}
 				this.DelayCombo.SelectedIndex = (int)this.delay;
 			}
@@ -264,37 +264,37 @@ namespace typingCS
 			{
 				// When Num is 0, nearly every option is greyed out. Only controls not listed here,
 				// such as memory, colour and bin, stay usable.
-				bool flag = MainForm.Num != 0;
-				this.AutoBackCheck.Enabled = flag;
-				this.HoldCombo.Enabled = this.autoback[(int)this.basic] && flag;
-				this.HoldLabel.Enabled = this.autoback[(int)this.basic] && flag;
-				this.WordCheck.Enabled = (this.multi[(int)this.eng] > 1) && flag;
-				this.EngCombo.Enabled = flag;
-				this.EngLabel.Enabled = flag;
-				this.HistCombo.Enabled = flag;
-				this.HistLabel.Enabled = flag;
-				this.MultiCombo.Enabled = flag;
-				this.MultiLabel.Enabled = flag;
-				this.SoundCheck.Enabled = flag;
-				this.AlwaysCheck.Enabled = flag;
-				this.RightCheck.Enabled = flag;
-				this.DelayLabel.Enabled = flag;
-				this.DelayCombo.Enabled = flag;
-				this.SwapCheck.Enabled = flag;
-				this.MorningCheck.Enabled = flag;
-				this.ExactCheck.Enabled = flag;
-				this.BsCheck.Enabled = flag;
-				this.DelCheck.Enabled = flag;
-				this.SafeCheck.Enabled = flag;
-				this.SurrCheck.Enabled = MainForm.HavePair && flag;
-				this.K2Combo.Enabled = MainForm.HaveKanji && flag;
-				this.K2Label.Enabled = MainForm.HaveKanji && flag;
-				this.ShortCheck.Enabled = MainForm.HaveShort && flag;
-				this.KConvCheck.Enabled = MainForm.HaveHanKana && flag;
+				bool enable = MainForm.Num != 0;
+				this.AutoBackCheck.Enabled = enable;
+				this.HoldCombo.Enabled = this.autoback[(int)this.basic] && enable;
+				this.HoldLabel.Enabled = this.autoback[(int)this.basic] && enable;
+				this.WordCheck.Enabled = (this.multi[(int)this.eng] > 1) && enable;
+				this.EngCombo.Enabled = enable;
+				this.EngLabel.Enabled = enable;
+				this.HistCombo.Enabled = enable;
+				this.HistLabel.Enabled = enable;
+				this.MultiCombo.Enabled = enable;
+				this.MultiLabel.Enabled = enable;
+				this.SoundCheck.Enabled = enable;
+				this.AlwaysCheck.Enabled = enable;
+				this.RightCheck.Enabled = enable;
+				this.DelayLabel.Enabled = enable;
+				this.DelayCombo.Enabled = enable;
+				this.SwapCheck.Enabled = enable;
+				this.MorningCheck.Enabled = enable;
+				this.ExactCheck.Enabled = enable;
+				this.BsCheck.Enabled = enable;
+				this.DelCheck.Enabled = enable;
+				this.SafeCheck.Enabled = enable;
+				this.SurrCheck.Enabled = MainForm.HavePair && enable;
+				this.K2Combo.Enabled = MainForm.HaveKanji && enable;
+				this.K2Label.Enabled = MainForm.HaveKanji && enable;
+				this.ShortCheck.Enabled = MainForm.HaveShort && enable;
+				this.KConvCheck.Enabled = MainForm.HaveHanKana && enable;
 				// These repeat the delay enables set just above, now also tied to del for the
 				// current eng. Being last, they win.
-				this.DelayLabel.Enabled = this.del[(int)this.eng] && flag;
-				this.DelayCombo.Enabled = this.del[(int)this.eng] && flag;
+				this.DelayLabel.Enabled = this.del[(int)this.eng] && enable;
+				this.DelayCombo.Enabled = this.del[(int)this.eng] && enable;
 			}
 			else
 			{
@@ -364,7 +364,7 @@ namespace typingCS
 			MainForm.MyDlg(this.SafeCheck);
 			// Rows are laid out two per line, 27 pixels each. With DlgSz 14 the buttons sit at
 			// DlgBase + (15 / 2) * 27 = 14 + 189 = 203.
-			MainForm.OkCancel(this, checked(MainForm.DlgBase + checked(checked(checked(MainForm.DlgSz + 1) / 2) * MainForm.DLG_INTERVAL)), this.EtcOkButton, this.EtcCancelButton);
+			MainForm.OkCancel(this, checked(MainForm.DlgBase + (MainForm.DlgSz + 1) / 2 * MainForm.DLG_INTERVAL), this.EtcOkButton, this.EtcCancelButton);
 			protect = false;
 		}
 
@@ -435,26 +435,26 @@ namespace typingCS
 		{
 			if (!protect)
 			{
-				byte num = this.eng;
+				byte oldEng = this.eng;
 				this.ratio = ENG_RATIO_TBL[this.EngCombo.SelectedIndex];
 				// eng becomes 1 when EngPer reaches the chosen ratio. Changing the threshold can
 				// therefore switch which per-eng slot the controls edit.
 				this.eng = (MainForm.EngPer >= this.ratio) ? ((byte)1) : ((byte)0);
-				if (this.eng != num)
+				if (this.eng != oldEng)
 				{
 					// The safe slot for the old eng is computed before multi or eng data change,
 					// so the current checkbox is saved where it was loaded from.
-					byte num3 = MainForm.MultiMode ? checked((byte)(((this.multi[(int)num] <= 1) && (num == 0)) ? 0 : 1)) : ((byte)0);
+					byte oldSafe = MainForm.MultiMode ? checked((byte)(((this.multi[(int)oldEng] <= 1) && (oldEng == 0)) ? 0 : 1)) : ((byte)0);
 					// Saves what is on screen into the old eng slot first, then loads the new
 					// slot. Reversing the order would overwrite the new values with the old ones.
-					this.hist[(int)num] = checked((byte)this.HistCombo.SelectedIndex);
-					this.rightz[(int)num] = this.RightCheck.Checked;
-					this.del[(int)num] = this.DelCheck.Checked;
-					this.word[(int)num] = this.WordCheck.Checked;
-					this.multi[(int)num] = checked((byte)(this.MultiCombo.SelectedIndex + 1));
+					this.hist[(int)oldEng] = checked((byte)this.HistCombo.SelectedIndex);
+					this.rightz[(int)oldEng] = this.RightCheck.Checked;
+					this.del[(int)oldEng] = this.DelCheck.Checked;
+					this.word[(int)oldEng] = this.WordCheck.Checked;
+					this.multi[(int)oldEng] = checked((byte)(this.MultiCombo.SelectedIndex + 1));
 					if (MainForm.SwapMode)
 					{
-						this.swap[(int)num] = this.SwapCheck.Checked;
+						this.swap[(int)oldEng] = this.SwapCheck.Checked;
 					}
 					this.HistCombo.SelectedIndex = (int)this.hist[(int)this.eng];
 					this.RightCheck.Checked = this.rightz[(int)this.eng];
@@ -465,14 +465,14 @@ namespace typingCS
 					this.MultiCombo.SelectedIndex = checked(this.multi[(int)this.eng] - 1);
 					if (MainForm.MultiMode)
 					{
-						this.safe[num3] = this.SafeCheck.Checked;
+						this.safe[oldSafe] = this.SafeCheck.Checked;
 						this.SafeCheck.Checked = this.safe[(((this.multi[(int)this.eng] <= 1) && (this.eng == 0)) ? 0 : 1)];
 						this.SafeCheck.Text = ((this.multi[(int)this.eng] > 1) || (this.eng != 0)) ? SAFE_STR2 : SAFE_STR1;
 						this.WordCheck.Enabled = this.multi[(int)this.eng] > 1;
 					}
 					else
 					{
-						this.safe[(int)num] = this.SafeCheck.Checked;
+						this.safe[(int)oldEng] = this.SafeCheck.Checked;
 						this.SafeCheck.Checked = this.safe[(int)this.eng];
 					}
 					if (MainForm.SwapMode)
@@ -493,12 +493,12 @@ namespace typingCS
 			{
 				// Keeps the old line count so the safe checkbox can be stored to the slot it
 				// belonged to before the label and slot switch.
-				byte num = this.multi[(int)this.eng];
+				byte oldMulti = this.multi[(int)this.eng];
 				this.multi[(int)this.eng] = checked((byte)(this.MultiCombo.SelectedIndex + 1));
-				if (this.multi[(int)this.eng] != num)
+				if (this.multi[(int)this.eng] != oldMulti)
 				{
 					this.WordCheck.Enabled = this.multi[(int)this.eng] > 1;
-					this.safe[(((num <= 1) && (this.eng == 0)) ? 0 : 1)] = this.SafeCheck.Checked;
+					this.safe[(((oldMulti <= 1) && (this.eng == 0)) ? 0 : 1)] = this.SafeCheck.Checked;
 					this.SafeCheck.Checked = this.safe[(((this.multi[(int)this.eng] <= 1) && (this.eng == 0)) ? 0 : 1)];
 					this.SafeCheck.Text = ((this.multi[(int)this.eng] > 1) || (this.eng != 0)) ? SAFE_STR2 : SAFE_STR1;
 				}
@@ -512,10 +512,10 @@ namespace typingCS
 			// An index of -1 is the closed combo's edit area. It shows the combo text on a fixed
 			// 0xc0 grey.
 			string s = (e.Index > -1) ? box.Items[e.Index].ToString() : box.Text;
-			byte num = (e.Index > -1) ? MainForm.OK_COLOR_TBL[e.Index] : ((byte)0xc0);
+			byte level = (e.Index > -1) ? MainForm.OK_COLOR_TBL[e.Index] : ((byte)0xc0);
 			// A shade of 160 gets a slightly raised blue component, 0xa4. All other shades are
 			// pure grey.
-			Color color = Color.FromArgb((int)num, (int)num, (num == 160) ? 0xa4 : num);
+			Color color = Color.FromArgb((int)level, (int)level, (level == 160) ? 0xa4 : level);
 			Brush brush = new SolidBrush(color);
 			try
 			{
@@ -525,7 +525,7 @@ namespace typingCS
 				e.Graphics.FillRectangle(brush, new Rectangle(checked(e.Bounds.X + 1), checked(e.Bounds.Y + 1), checked(e.Bounds.Width - 2), checked(e.Bounds.Height - 2)));
 				// Dark shades below 0x80 get white text and the rest black, so the number stays
 				// readable on its own colour.
-				TextRenderer.DrawText(e.Graphics, s, MainForm.FontDlg, new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height), (num < MainForm.BLACK_LEVEL) ? Color.White : Color.Black, color, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+				TextRenderer.DrawText(e.Graphics, s, MainForm.FontDlg, e.Bounds, (level < MainForm.BLACK_LEVEL) ? Color.White : Color.Black, color, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
 				e.DrawFocusRectangle();
 			}
 			finally

@@ -44,23 +44,23 @@ namespace typingCS
 			MainForm.DlgCombo = MainForm.DLG_FONT_NUM;
 			MainForm.DlgCnt = 0;
 			this.Text = this.lmode ? "配列フォント" : "例題フォント";
-			int num = 0;
-			while (num < MainForm.FONT_SIZE_TBL.Length)
+			int i = 0;
+			while (i < MainForm.FONT_SIZE_TBL.Length)
 			{
-				this.SizeCombo.Items.Add(MainForm.FONT_SIZE_TBL[num].ToString());
-				checked { ++num; }
+				this.SizeCombo.Items.Add(MainForm.FONT_SIZE_TBL[i].ToString());
+				checked { ++i; }
 			}
-			num = 0;
+			i = 0;
 			// A size not in the table selects the last entry.
-			while (num < checked(MainForm.FONT_SIZE_TBL.Length - 1))
+			while (i < checked(MainForm.FONT_SIZE_TBL.Length - 1))
 			{
-				if (MainForm.FONT_SIZE_TBL[num] == this.size)
+				if (MainForm.FONT_SIZE_TBL[i] == this.size)
 				{
 					break;
 				}
-				checked { ++num; }
+				checked { ++i; }
 			}
-			this.SizeCombo.SelectedIndex = num;
+			this.SizeCombo.SelectedIndex = i;
 			this.BoldCheck.Checked = this.bold;
 			this.MinchoCheck.Checked = this.mincho;
 			this.PropCheck.Checked = this.prop;
@@ -79,7 +79,7 @@ namespace typingCS
 			{
 				MainForm.MyDlg(this.MsCheck);
 			}
-			MainForm.OkCancel(this, checked(MainForm.DlgBase + checked(checked(checked(MainForm.DlgSz + 1) / 2) * MainForm.DLG_INTERVAL)), this.FontOkButton, this.FontCancelButton);
+			MainForm.OkCancel(this, checked(MainForm.DlgBase + (MainForm.DlgSz + 1) / 2 * MainForm.DLG_INTERVAL), this.FontOkButton, this.FontCancelButton);
 		}
 
 		private void OkButton_Click(object sender, EventArgs e)

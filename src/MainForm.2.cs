@@ -384,20 +384,20 @@ namespace typingCS
                 }
                 // The layout is ListPath, TextPath, then four record lists, each ended by an empty
                 // line. The file is written as UTF-16.
-                string oh = string.Format("{0}\r\n{1}\r\n", ListPath, TextPath);
+                string text = string.Format("{0}\r\n{1}\r\n", ListPath, TextPath);
                 for (h = 0; h < 4; h++)
                 {
                     for (i = 0; i < RecNum[h]; i++)
                     {
-                        oh += RecBase[h, i];
-                        oh += "\r\n";
+                        text += RecBase[h, i];
+                        text += "\r\n";
                     }
-                    oh += "\r\n";
+                    text += "\r\n";
                 }
                 if (sw != null)
                 {
                     SaveDone = 1;
-                    sw.Write(oh);
+                    sw.Write(text);
                     Modify = false;
                 }
             }

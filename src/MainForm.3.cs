@@ -158,7 +158,7 @@ namespace typingCS
         static void ReadPos(bool full)
         {
             long imgsize;
-            uint Lap = 0, Ok = 0, K2 = 0, Miss = 0;
+            uint lap = 0, ok = 0, k2 = 0, miss = 0;
             int sc = 0;
             // CheckFile returns true when the file can't be used. In that case nothing is read,
             // and the position and every total fall back to 0.
@@ -191,25 +191,25 @@ namespace typingCS
                     while (Scan < PosBuf.Length && PosBuf[Scan++] != LF) ;
                     if (Scan < PosBuf.Length)
                     {
-                        Ok = ReadNum();
-                        Lap = ReadNum();
-                        // A space after Lap means one extra separator byte to skip. Any other
+                        ok = ReadNum();
+                        lap = ReadNum();
+                        // A space after lap means one extra separator byte to skip. Any other
                         // terminator means the stored lap count is halved.
                         if (PosBuf[Scan - 1] == ' ') ++Scan;
-                        else Lap /= 2;
-                        if (++Scan < PosBuf.Length) Miss = ReadNum();
+                        else lap /= 2;
+                        if (++Scan < PosBuf.Length) miss = ReadNum();
                         if (++Scan < PosBuf.Length)
                         {
                             // This byte is only peeked. ReadNum starts at the same byte, so it is
-                            // both the flag and the first digit of K2.
+                            // both the flag and the first digit of k2.
                             char zenkaku = (char)PosBuf[Scan];
-                            K2 = ReadNum();
+                            k2 = ReadNum();
                             if (zenkaku != '0')
                             {
-                                // Ok is reduced by the unscaled K2 before K2 is rescaled. Swapping
+                                // ok is reduced by the unscaled k2 before k2 is rescaled. Swapping
                                 // these two lines changes both totals.
-                                Ok -= K2;
-                                K2 = MyMulDiv(5, K2, 4);
+                                ok -= k2;
+                                k2 = MyMulDiv(5, k2, 4);
                             }
                         }
                     }
@@ -222,15 +222,15 @@ namespace typingCS
             Pos = sc;
             if (full)
             {
-                OkSum = Ok;
-                K2Sum = K2;
-                LapSum = Lap;
-                MissSum = Miss;
+                OkSum = ok;
+                K2Sum = k2;
+                LapSum = lap;
+                MissSum = miss;
                 InitPos = sc;
-                InitLap = Lap;
-                InitOk = Ok;
-                InitK2 = K2;
-                InitMiss = Miss;
+                InitLap = lap;
+                InitOk = ok;
+                InitK2 = k2;
+                InitMiss = miss;
             }
         }
 
@@ -244,13 +244,13 @@ namespace typingCS
             byte[] image = new byte[length];
             // Two bits per character rounded up to whole uints. A 100-character text needs 231 /
             // 32 = 7 words, with room for 112 slots.
-            uint temp2 = (length * 2 + 31) / 32;
+            uint words = (length * 2 + 31) / 32;
             // The buffers only grow. A shorter text reuses the old ones, and TextW keeps one slot
             // for the terminating '\0'.
             if (length + 1 > MaxImageSize)
             {
                 MaxImageSize = length + 1;
-                TextTemp = new uint[temp2];
+                TextTemp = new uint[words];
                 TextW = new char[length + 1];
             }
             if (ImgDepth > 0)
@@ -278,7 +278,7 @@ namespace typingCS
             Progress(mes0, 0, 0);
             // Only the words for this text are cleared. The buffer may be larger from an earlier,
             // longer text.
-            for (int i = 0; i < temp2; ++i) TextTemp[i] = 0;
+            for (int i = 0; i < words; ++i) TextTemp[i] = 0;
             Num = NumRaw = (int)DataSize;
             char sk;
             for (int i = 0; (sk = TextW[i]) != '\0'; ++i)
@@ -610,7 +610,7 @@ namespace typingCS
 
             int w = 0;
             int h = 0;
-            bool flag;
+            bool afterColon;
             string[] recbase;
             FlexCol(out recbase, mode);
             OpenDC(hFontDlg);
@@ -622,19 +622,19 @@ namespace typingCS
 
             // Size minus ClientSize is the window frame and title. Line 589 adds 14 px side
             // margins, and line 590 adds 14 px on top plus 70 px for the button area.
-            Size dlgSizeWith2Title = dlg.Size;
-            Size dlgSizeWith1Title = dlg.ClientSize;
+            Size dlgSize = dlg.Size;
+            Size dlgClientSize = dlg.ClientSize;
             for (a = 0; a < RecNum[mode]; ++a)
             {
-                flag = false;
+                afterColon = false;
                 StringBuilder tmp = new StringBuilder();
                 for (b = 0; b < recbase[a].Length; ++b)
                 {
                     char c = recbase[a][b];
-                    if (c == ':') flag = true;
+                    if (c == ':') afterColon = true;
                     // Only text before the first ':' has full-width digits and spaces turned to
                     // ASCII. Everything from the colon on is kept as stored.
-                    if (!flag)
+                    if (!afterColon)
                     {
                         if (c >= '０' && c <= '９') c = (char)(c - '０' + '0');
                         if (c == '　') c = ' ';
@@ -650,8 +650,8 @@ namespace typingCS
             CloseDC();
 
             w += (6 + DlgMargin);
-            int dlgMarginX = dlgSizeWith2Title.Width - dlgSizeWith1Title.Width + DLG_MARGIN_LEFT + DLG_MARGIN_RIGHT;
-            int dlgMarginY = dlgSizeWith2Title.Height - dlgSizeWith1Title.Height + DLG_MARGIN_TOP + DLG_OK_AREA_Y;
+            int dlgMarginX = dlgSize.Width - dlgClientSize.Width + DLG_MARGIN_LEFT + DLG_MARGIN_RIGHT;
+            int dlgMarginY = dlgSize.Height - dlgClientSize.Height + DLG_MARGIN_TOP + DLG_OK_AREA_Y;
             int x;
             if (w > (x = WorkArea.Width - dlgMarginX))
             {
@@ -734,10 +734,10 @@ namespace typingCS
             string textfile, listfile;
             int n;
             byte[] conf;
-            char[] @out;
+            char[] chars;
             string r = string.Empty;
             string[] field = { };
-            bool arg = true;
+            bool conf_found = true;
 
             if (!CheckFile(ConfPath))
             {
@@ -777,18 +777,18 @@ namespace typingCS
                     }
                 }
                 IgnoreProg = true;
-                EncodeMode = ImageToWchar(out @out, ref conf);
+                EncodeMode = ImageToWchar(out chars, ref conf);
                 IgnoreProg = false;
-                r = new string(@out);
+                r = new string(chars);
             }
             else
             {
-                arg = false;
+                conf_found = false;
             }
             textfile = listfile = string.Empty;
             // Layout: list path, text path, then four groups of records, each ended by an empty
             // line. Lines past 20 in a group are skipped but still consumed.
-            if (arg)
+            if (conf_found)
             {
                 string w = r.Replace("\r\n", "\n");
                 field = w.Split('\n');

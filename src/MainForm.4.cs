@@ -63,7 +63,7 @@ namespace typingCS
 			}
 		}
 
-		private void 画面の再描画DtCtrlLToolStripMenuItem_Click(object sender, EventArgs e)
+		private void 保存した状態BtCtrlLToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			if (!CheckIme() && DispProg == 0u)
 			{
@@ -128,7 +128,7 @@ namespace typingCS
 			{
 				return;
 			}
-			bool flag = false;
+			bool sizeChanged = false;
 			FontForm fontForm = new FontForm();
 			checked
 			{
@@ -141,8 +141,7 @@ namespace typingCS
 					fontForm.lmode = true;
 					fontForm.eng = Eng;
 					// Num zero selects FontSize[2], otherwise FontSize[1].
-					int num = (Num != 0) ? 0 : 1;
-					fontForm.size = (byte)FontSize[1 + num];
+					fontForm.size = (byte)FontSize[1 + ((Num != 0) ? 0 : 1)];
 					fontForm.bold = Bold[1];
 					fontForm.mincho = Mincho[0] != 0;
 					for (int i = 0; i < 6; i++)
@@ -156,20 +155,18 @@ namespace typingCS
 					if (fontForm.ShowDialog() == DialogResult.OK)
 					{
 						TopMost = Num == 0;
-						int num5 = (Num != 0) ? 0 : 1;
-						if (FontSize[1 + num5] != fontForm.size)
+						if (FontSize[1 + ((Num != 0) ? 0 : 1)] != fontForm.size)
 						{
-							flag = true;
+							sizeChanged = true;
 						}
-						int num6 = (Num != 0) ? 0 : 1;
-						FontSize[1 + num6] = fontForm.size;
+						FontSize[1 + ((Num != 0) ? 0 : 1)] = fontForm.size;
 						Bold[1] = fontForm.bold;
 						Mincho[0] = (byte)(fontForm.mincho ? 1u : 0u);
 						for (int i = 0; i < 6; i++)
 						{
 							MsFont[i] = fontForm.msfont[i];
 						}
-						ChangeFont(flag);
+						ChangeFont(sizeChanged);
 					}
 					else
 					{
@@ -190,7 +187,7 @@ namespace typingCS
 			{
 				return;
 			}
-			bool flag = false;
+			bool sizeChanged = false;
 			FontForm fontForm = new FontForm();
 			checked
 			{
@@ -215,7 +212,7 @@ namespace typingCS
 						TopMost = Num == 0;
 						if (FontSize[0] != fontForm.size)
 						{
-							flag = true;
+							sizeChanged = true;
 						}
 						FontSize[0] = fontForm.size;
 						Bold[0] = fontForm.bold;
@@ -225,7 +222,7 @@ namespace typingCS
 							MsFont[i] = fontForm.msfont[i];
 						}
 						Prop[(int)Eng] = fontForm.prop;
-						ChangeFont(flag);
+						ChangeFont(sizeChanged);
 					}
 					else
 					{
@@ -315,14 +312,14 @@ namespace typingCS
 			checked
 			{
 				// Two columns of DlgWidth plus a 14-pixel margin on each side.
-				int num = DLG_MARGIN_LEFT + DLG_MARGIN_RIGHT + DlgWidth * 2;
-				int num2 = b + DLG_OK_AREA_Y;
+				int w = DLG_MARGIN_LEFT + DLG_MARGIN_RIGHT + DlgWidth * 2;
+				int h = b + DLG_OK_AREA_Y;
 				Button button = ok;
 				int tabOrder = TabOrder;
 				TabOrder = tabOrder + 1;
 				button.TabIndex = tabOrder;
 				ok.Font = FontDlg;
-				ok.Left = num - DLG_MARGIN_RIGHT - DLG_OK_X * 2 - DLG_OK_BETWEEN;
+				ok.Left = w - DLG_MARGIN_RIGHT - DLG_OK_X * 2 - DLG_OK_BETWEEN;
 				ok.Top = b + 21;
 				ok.Width = DLG_OK_X;
 				ok.Height = DLG_OK_Y;
@@ -331,16 +328,16 @@ namespace typingCS
 				TabOrder = tabOrder2 + 1;
 				button2.TabIndex = tabOrder2;
 				cancel.Font = FontDlg;
-				cancel.Left = num - DLG_MARGIN_RIGHT - DLG_OK_X;
+				cancel.Left = w - DLG_MARGIN_RIGHT - DLG_OK_X;
 				cancel.Top = b + 21;
 				cancel.Width = DLG_OK_X;
 				cancel.Height = DLG_OK_Y;
-				dlg.Size = new Size(num, num2);
+				dlg.Size = new Size(w, h);
 				Size size = dlg.ClientSize;
 				// Resizes once more by the frame size just measured, so the client area comes out
-				// exactly num by num2. Example: if a 300-wide window has a 284-wide client area,
+				// exactly w by h. Example: if a 300-wide window has a 284-wide client area,
 				// it becomes 316 wide.
-				dlg.Size = new Size(num + num - size.Width, num2 + num2 - size.Height);
+				dlg.Size = new Size(w + w - size.Width, h + h - size.Height);
 			}
 		}
 
@@ -411,25 +408,24 @@ namespace typingCS
 						TopMost = Num == 0;
 						EngRatio = etcForm.ratio;
 						SetEng();
-						bool flag;
-						// flag makes the text be reread, flag3 forces a relayout, and flag2
-						// (history) only resets the position.
+						bool reread;
+						// A change of history length alone only resets the position.
 						if (Eng == eng && (Surrogate == etcForm.surr || !HavePair) && Hist[eng] == etcForm.hist[(int)Eng] && (KConv == etcForm.kconv || !HaveHanKana) && (Short == etcForm.shortz || !HaveShort))
 						{
-							flag = HavePair && Surrogate != etcForm.surr;
+							reread = HavePair && Surrogate != etcForm.surr;
 						}
 						else
 						{
-							flag = true;
+							reread = true;
 						}
-						bool flag3;
+						bool relayout;
 						if (OkLevel == etcForm.color && Multi[eng] == etcForm.multi[(int)Eng] && (SAFEMODE() != 0) == etcForm.safe[((etcForm.multi[(int)etcForm.eng] <= 1) && (etcForm.eng == 0)) ? 0 : 1] && Swap[eng] == etcForm.swap[(int)Eng])
 						{
-							flag3 = WordWrap[eng] != etcForm.word[(int)Eng];
+							relayout = WordWrap[eng] != etcForm.word[(int)Eng];
 						}
 						else
 						{
-							flag3 = true;
+							relayout = true;
 						}
 						// A changed Delete option clears the miss state before the new value is
 						// stored.
@@ -438,7 +434,7 @@ namespace typingCS
 							AfterMiss = false;
 							WriteFrom(0);
 						}
-						bool flag2 = Hist[eng] != etcForm.hist[(int)Eng];
+						bool histChanged = Hist[eng] != etcForm.hist[(int)Eng];
 						Hist[0] = etcForm.hist[0];
 						Hist[1] = etcForm.hist[1];
 						Sound = etcForm.sound;
@@ -472,11 +468,11 @@ namespace typingCS
 						K2Mode = etcForm.k2;
 						OkLevel = etcForm.color;
 						Bin = etcForm.bin;
-						if (flag || flag2 || flag3)
+						if (reread || histChanged || relayout)
 						{
-							if (flag || flag3)
+							if (reread || relayout)
 							{
-								if (flag)
+								if (reread)
 								{
 									ReadText(false);
 								}
@@ -506,17 +502,17 @@ namespace typingCS
 			{
 				return;
 			}
-			bool flag = Delete[(int)Eng];
-			bool flag2;
+			bool oldDelete = Delete[(int)Eng];
+			bool reread;
 			// Decided before the reset: the text is reread unless Short, Surrogate and KConv
 			// already equal the values compared here.
 			if ((Short || !HaveShort) && ((OsVer >= VISTA) == Surrogate || !HavePair))
 			{
-				flag2 = !KConv && HaveHanKana;
+				reread = !KConv && HaveHanKana;
 			}
 			else
 			{
-				flag2 = true;
+				reread = true;
 			}
 			// The window position is kept across RegMgr and put back after it.
 			Point loc = Loc;
@@ -528,12 +524,12 @@ namespace typingCS
 			RegMgr(rgmode.RESET_REG);
 			Loc = loc;
 			SetEng();
-			if (Delete[(int)Eng] != flag)
+			if (Delete[(int)Eng] != oldDelete)
 			{
 				AfterMiss = false;
 				WriteFrom(0);
 			}
-			if (flag2)
+			if (reread)
 			{
 				ReadText(false);
 				SetPos(-1);
@@ -564,13 +560,13 @@ namespace typingCS
 				ChangeFont(true);
 				return;
 			}
-			// While may2020 is positive, timer messages are dropped and everything else skips the
-			// handling below.
-			if (may2020 > 0 && m.Msg == WM_TIMER)
+			// While DoEventsNest is positive, timer messages are dropped and everything else skips
+			// the handling below.
+			if (DoEventsNest > 0 && m.Msg == WM_TIMER)
 			{
 				return;
 			}
-			if (DispProg != 0 || may2020 > 0)
+			if (DispProg != 0 || DoEventsNest > 0)
 			{
 				base.WndProc(ref m);
 				return;
@@ -676,26 +672,26 @@ namespace typingCS
 		{
 			checked
 			{
-				int num2;
-				int num = CopySize;
+				int width;
+				int size = CopySize;
 				int copyStart = CopyStart;
-				if (num == 0)
+				if (size == 0)
 				{
 					// Only runs while nothing is selected yet, so in Copy the first class that
 					// matches (kanji, then alphabet, then katakana) wins. It grows backwards, then
 					// forwards, by the width func returns, up to 32 units; a final pair can push
 					// it to 33.
-					while (copyStart > Head && num < MAX_COPY && (num2 = func(copyStart - 1)) != 0)
+					while (copyStart > Head && size < MAX_COPY && (width = func(copyStart - 1)) != 0)
 					{
-						num += num2;
-						copyStart -= num2;
+						size += width;
+						copyStart -= width;
 					}
-					while (num < MAX_COPY && (num2 = func(copyStart + num)) != 0)
+					while (size < MAX_COPY && (width = func(copyStart + size)) != 0)
 					{
-						num += num2;
+						size += width;
 					}
 				}
-				CopySize = num;
+				CopySize = size;
 				CopyStart = copyStart;
 			}
 		}
@@ -716,29 +712,29 @@ namespace typingCS
 		{
 			checked
 			{
-				IntPtr intPtr = NativeMethods.FindWindow("BS96SE", null);
+				IntPtr hWnd = NativeMethods.FindWindow("BS96SE", null);
 				BsBasic = 0;
-				if (intPtr != IntPtr.Zero)
+				if (hWnd != IntPtr.Zero)
 				{
 					BsBasic = 1;
 				}
 				else
 				{
-					intPtr = NativeMethods.FindWindow("BS98JL", null);
-					if (intPtr != IntPtr.Zero)
+					hWnd = NativeMethods.FindWindow("BS98JL", null);
+					if (hWnd != IntPtr.Zero)
 					{
 						BsBasic = 2;
 					}
 					else
 					{
-						intPtr = NativeMethods.FindWindow("BS3_WNDFRAMEORVIEW", null);
-						if (intPtr != IntPtr.Zero)
+						hWnd = NativeMethods.FindWindow("BS3_WNDFRAMEORVIEW", null);
+						if (hWnd != IntPtr.Zero)
 						{
 							BsBasic = 3;
 						}
 					}
 				}
-				return intPtr;
+				return hWnd;
 			}
 		}
 
@@ -746,33 +742,33 @@ namespace typingCS
 		{
 			checked
 			{
-				bool flag = false;
-				int num = Hold[x];
+				bool focusLeft = false;
+				int secs = Hold[x];
 				// DispProg 2 makes the other handlers ignore input while MyDoEvents pumps
 				// messages.
 				DispProg = 2u;
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < secs; i++)
 				{
 					int j;
 					for (j = 0; j < 10; j++)
 					{
-						WriteGreen($"待機中 {i, 2}.{j}/{num}秒");
+						WriteGreen($"待機中 {i, 2}.{j}/{secs}秒");
 						Thread.Sleep(100);
 						MyDoEvents();
 						GreenTime = 0;
 						IntPtr foregroundWindow = NativeMethods.GetForegroundWindow();
-						if (flag && foregroundWindow == base.Handle)
+						if (focusLeft && foregroundWindow == base.Handle)
 						{
 							break;
 						}
 
-						if (!flag && foregroundWindow != base.Handle)
+						if (!focusLeft && foregroundWindow != base.Handle)
 						{
 							// The first time focus leaves this window the countdown restarts; once
 							// it has left, it ends early as soon as this window is foreground
 							// again.
 							j = (i = 0);
-							flag = true;
+							focusLeft = true;
 						}
 					}
 					if (j < 10)
@@ -821,20 +817,20 @@ namespace typingCS
 				// Converts CopyStart from a TextW index to an hText index; later code adds Head
 				// back, so this must stay the only conversion.
 				hText.Select(CopyStart -= Head, CopySize);
-				IntPtr intPtr = hBasic();
+				IntPtr hWnd = hBasic();
 				int copySize = CopySize;
-				if (copySize != 0 && intPtr != IntPtr.Zero)
+				if (copySize != 0 && hWnd != IntPtr.Zero)
 				{
 					hText.Copy();
 				}
 				hText.Focus();
 				if (copySize != 0)
 				{
-					if (intPtr != IntPtr.Zero)
+					if (hWnd != IntPtr.Zero)
 					{
-						NativeMethods.ShowWindow(intPtr, SW_SHOWNORMAL);
+						NativeMethods.ShowWindow(hWnd, SW_SHOWNORMAL);
 						IgnoreShow++;
-						NativeMethods.SetForegroundWindow(intPtr);
+						NativeMethods.SetForegroundWindow(hWnd);
 						KeyDownUp((BsBasic == 3) ? (byte)66 : (byte)84);
 						KeyDownUp(65);
 						if (BsBasic != 3)
@@ -853,7 +849,7 @@ namespace typingCS
 							do
 							{
 								prevDialog = dialog;
-								dialog = NativeMethods.FindWindowEx(intPtr, prevDialog, "#32770", null);
+								dialog = NativeMethods.FindWindowEx(hWnd, prevDialog, "#32770", null);
 							}
 							while (prevDialog == IntPtr.Zero && dialog != IntPtr.Zero);
 							IntPtr button = NativeMethods.FindWindowEx(dialog, IntPtr.Zero, "Button", "Three");
@@ -910,27 +906,26 @@ namespace typingCS
 						NativeMethods.ShellExecute(Handle, null, stringBuilder.ToString(), null, null, SW_SHOWNORMAL);
 					}
 					// Index 0 holds the setting for a dictionary window, index 1 for a web search.
-					bool[] obj = AutoBack;
-					int i4;
+					int idx;
 					if (BsBasic != 0)
 					{
-						i4 = 0;
+						idx = 0;
 					}
 					else
 					{
-						i4 = 1;
+						idx = 1;
 					}
-					if (obj[i4])
+					if (AutoBack[idx])
 					{
 						if (BsBasic == 0)
 						{
 							SleepHold(1);
 							// Keeps the browser window only if it, not this form, is foreground
 							// after the wait.
-							intPtr = NativeMethods.GetForegroundWindow();
-							if (intPtr == Handle)
+							hWnd = NativeMethods.GetForegroundWindow();
+							if (hWnd == Handle)
 							{
-								intPtr = IntPtr.Zero;
+								hWnd = IntPtr.Zero;
 							}
 						}
 						else if (BsBasic != 3)
@@ -940,16 +935,16 @@ namespace typingCS
 						if (BsBasic != 0)
 						{
 							SleepHold(0);
-							if (intPtr != NativeMethods.GetForegroundWindow())
+							if (hWnd != NativeMethods.GetForegroundWindow())
 							{
-								intPtr = IntPtr.Zero;
+								hWnd = IntPtr.Zero;
 							}
 						}
 						IgnoreShow = checked(IgnoreShow + 1);
-						if (intPtr != IntPtr.Zero)
+						if (hWnd != IntPtr.Zero)
 						{
 							int lpdwProcessId;
-							int windowThreadProcessId = NativeMethods.GetWindowThreadProcessId(intPtr, out lpdwProcessId);
+							int windowThreadProcessId = NativeMethods.GetWindowThreadProcessId(hWnd, out lpdwProcessId);
 							int currentThreadId = NativeMethods.GetCurrentThreadId();
 							// Attaching input to the other window's thread lets
 							// SetForegroundWindow return focus here. It is detached again right
@@ -987,7 +982,7 @@ namespace typingCS
 				if (DispProg == 0 && code >= 0 && code != HC_NOREMOVE && (lp.ToInt64() & 0x80000000u) == 0 && (hList.Focused || hText.Focused || hFrom.Focused))
 				{
 					NativeMethods.GetKeyboardState(KeyboardState);
-					int key = GetKey(VK_CONTROL);
+					int ctrl = GetKey(VK_CONTROL);
 					AfterBS2 = false;
 					if (!MultiAdv || SAFEMODE() == 0)
 					{
@@ -995,19 +990,19 @@ namespace typingCS
 					}
 					if (ImePreEdit() == 0)
 					{
-						if ((uint)wp.ToInt32() == 83 && key < 0)
+						if ((uint)wp.ToInt32() == 83 && ctrl < 0)
 						{
 							SaveAll();
 							// Returning nonzero swallows the key so the focused control never sees
 							// it.
 							return (IntPtr)1;
 						}
-						if ((uint)wp.ToInt32() == 76 && key < 0)
+						if ((uint)wp.ToInt32() == 76 && ctrl < 0)
 						{
 							ChangeFont(false);
 							return (IntPtr)1;
 						}
-						if ((uint)wp.ToInt32() == 79 && key < 0)
+						if ((uint)wp.ToInt32() == 79 && ctrl < 0)
 						{
 							if (DispProg != 0)
 							{
@@ -1021,7 +1016,7 @@ namespace typingCS
 						// Plain keys from F1 (112) to F9 (120), with no Shift, Ctrl or Alt, pass
 						// their offset plus one to Copy; the ninth selects a word instead of a
 						// count.
-						if (Num != 0 && wp.ToInt32() >= 112 && wp.ToInt32() <= 120 && GetKey(VK_SHIFT) >= 0 && key >= 0 && GetKey(VK_MENU) >= 0)
+						if (Num != 0 && wp.ToInt32() >= 112 && wp.ToInt32() <= 120 && GetKey(VK_SHIFT) >= 0 && ctrl >= 0 && GetKey(VK_MENU) >= 0)
 						{
 							Copy(wp.ToInt32() - 112 + 1);
 						}
@@ -1060,7 +1055,7 @@ namespace typingCS
 					if (Num != 0 && StartTime != 0 && LastFocus == hFrom)
 					{
 						// Backspace and Ctrl+H both count as backspace.
-						if ((uint)wp.ToInt32() == VK_BACK || ((uint)wp.ToInt32() == 72 && key < 0))
+						if ((uint)wp.ToInt32() == VK_BACK || ((uint)wp.ToInt32() == 72 && ctrl < 0))
 						{
 							AfterBS2 = true;
 							if (ImePreEdit() != 0)
@@ -1068,12 +1063,12 @@ namespace typingCS
 								DoMissBS();
 							}
 						}
-						if ((SAFEMODE() != 0 || MultiAdv) && ((uint)wp.ToInt32() == VK_BACK || wp.ToInt32() == VK_ESCAPE || ((wp.ToInt32() == 72 || (uint)wp.ToInt32() == 90u) && key < 0)))
+						if ((SAFEMODE() != 0 || MultiAdv) && ((uint)wp.ToInt32() == VK_BACK || wp.ToInt32() == VK_ESCAPE || ((wp.ToInt32() == 72 || (uint)wp.ToInt32() == 90u) && ctrl < 0)))
 						{
 							PreventScr = true;
 						}
 						// Enter and Ctrl+M both finish the line.
-						if ((uint)wp.ToInt32() == VK_RETURN || ((uint)wp.ToInt32() == 77 && key < 0))
+						if ((uint)wp.ToInt32() == VK_RETURN || ((uint)wp.ToInt32() == 77 && ctrl < 0))
 						{
 							if (PosRaw != NumRaw && (!MultiAdv || ImePreEdit() == 0))
 							{
@@ -1090,7 +1085,7 @@ namespace typingCS
 					}
 					// Ctrl+M outside composition is always swallowed, even when it did not finish
 					// a line.
-					if ((uint)wp.ToInt32() == 77 && key < 0 && ImePreEdit() == 0)
+					if ((uint)wp.ToInt32() == 77 && ctrl < 0 && ImePreEdit() == 0)
 					{
 						return (IntPtr)1;
 					}
@@ -1111,11 +1106,11 @@ namespace typingCS
 					}
 					if (code == HC_ACTION && HideFlag)
 					{
-						MOUSEHOOKSTRUCT mOUSEHOOKSTRUCT = (MOUSEHOOKSTRUCT)Marshal.PtrToStructure(lp, typeof(MOUSEHOOKSTRUCT));
+						MOUSEHOOKSTRUCT mouse = (MOUSEHOOKSTRUCT)Marshal.PtrToStructure(lp, typeof(MOUSEHOOKSTRUCT));
 						// The cursor reappears on a left or right click, or on a move to a point
 						// other than Google and SavePnt. Both are positions timer1_Tick puts the
 						// cursor at itself, so those moves must not unhide it.
-						if ((uint)wp.ToInt32() == WM_LBUTTONDOWN || (uint)wp.ToInt32() == WM_RBUTTONDOWN || ((Google.X != mOUSEHOOKSTRUCT.pt.X || Google.Y != mOUSEHOOKSTRUCT.pt.Y) && (SavePnt.X != mOUSEHOOKSTRUCT.pt.X || SavePnt.Y != mOUSEHOOKSTRUCT.pt.Y)))
+						if ((uint)wp.ToInt32() == WM_LBUTTONDOWN || (uint)wp.ToInt32() == WM_RBUTTONDOWN || ((Google.X != mouse.pt.X || Google.Y != mouse.pt.Y) && (SavePnt.X != mouse.pt.X || SavePnt.Y != mouse.pt.Y)))
 						{
 							ShowMouse();
 						}
@@ -1135,7 +1130,7 @@ namespace typingCS
 			}
 
 			AfterErase = false;
-			if (may2020 == 0)
+			if (DoEventsNest == 0)
 			{
 				OldIme = false;
 				FastLevel = 0;
@@ -1162,7 +1157,7 @@ namespace typingCS
 				LastFocus = activeControl;
 			}
 
-			int num = ImePreEdit();
+			int ime = ImePreEdit();
 			if (OsVer >= WIN7)
 			{
 				if (StartTime != 0 && pime > 0 && activeControl == hFrom &&
@@ -1170,17 +1165,17 @@ namespace typingCS
 				{
 					DoMissBS();
 				}
-				pime = num;
+				pime = ime;
 			}
 
-			if ((ファイルFToolStripMenuItem.Selected || オプションOToolStripMenuItem.Selected) && num != 0)
+			if ((ファイルFToolStripMenuItem.Selected || オプションOToolStripMenuItem.Selected) && ime != 0)
 			{
-				int num2 = 0;
-				while (num2 < 4)
+				int i = 0;
+				while (i < 4)
 				{
 					Keyboard(VK_ESCAPE, DOWN);
 					Keyboard(VK_ESCAPE, UP);
-					num2++;
+					i++;
 				}
 			}
 
@@ -1203,24 +1198,24 @@ namespace typingCS
 					Google = PointToScreen(Google);
 					// Starts as the opposite of the current composition state so the block below
 					// parks the cursor on this same tick.
-					ime_prev = ((num == 0) ? 1 : 0);
+					ime_prev = ((ime == 0) ? 1 : 0);
 				}
 			}
 
 			if (HideFlag)
 			{
-				if ((num != 0) != (ime_prev != 0))
+				if ((ime != 0) != (ime_prev != 0))
 				{
 					// Parks the hidden cursor at Google while composing and back at SavePnt
 					// otherwise.
-					PrvPnt = ((num != 0) ? Google : SavePnt);
+					PrvPnt = ((ime != 0) ? Google : SavePnt);
 					Cursor.Position = PrvPnt;
 				}
-				ime_prev = num;
+				ime_prev = ime;
 			}
 
-			GetFromLen(out temp, num, false);
-			WriteInfo(num);
+			GetFromLen(out temp, ime, false);
+			WriteInfo(ime);
 		}
 	}
 }

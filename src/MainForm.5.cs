@@ -134,7 +134,7 @@ namespace typingCS {
 		//***********************************************************
 		// --- Bench --
 
-		void toolStripMenuItem1_Click(object sender, EventArgs e){
+		void 描画性能テスト_Click(object sender, EventArgs e){
 			Bench();
 		}
 

@@ -131,7 +131,7 @@ namespace typingCS
 			this.保存した状態BtCtrlLToolStripMenuItem.Name = "保存した状態BtCtrlLToolStripMenuItem";
 			this.保存した状態BtCtrlLToolStripMenuItem.ShortcutKeyDisplayString = "PageUp";
 			this.保存した状態BtCtrlLToolStripMenuItem.Text = "保存した状態(&B)";
-			this.保存した状態BtCtrlLToolStripMenuItem.Click += new EventHandler(this.画面の再描画DtCtrlLToolStripMenuItem_Click);
+			this.保存した状態BtCtrlLToolStripMenuItem.Click += new EventHandler(this.保存した状態BtCtrlLToolStripMenuItem_Click);
 			this.時計リセットCtInsertToolStripMenuItem.Name = "時計リセットCtInsertToolStripMenuItem";
 			this.時計リセットCtInsertToolStripMenuItem.ShortcutKeyDisplayString = "Insert";
 			this.時計リセットCtInsertToolStripMenuItem.Text = "時計リセット(&C)";
@@ -218,7 +218,7 @@ namespace typingCS
 			this.画面の再描画.Click += new EventHandler(this.画面の再描画_Click);
 			this.描画性能テスト.Name = "描画性能テスト";
 			this.描画性能テスト.Text = "描画性能テスト";
-			this.描画性能テスト.Click += new EventHandler(this.toolStripMenuItem1_Click);
+			this.描画性能テスト.Click += new EventHandler(this.描画性能テスト_Click);
 			this.timer1.Interval = TICK_PITCH;
 			this.timer1.Tick += new EventHandler(this.timer1_Tick);
 			this.ClientSize = new Size(600, 265);

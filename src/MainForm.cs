@@ -426,7 +426,7 @@ namespace typingCS
         static int FillMargin;
         static int DlgMargin;
         static int MaxEdit;
-        static int Safe2022;
+        static int SafeNewIme;
         static bool Mem;
         static uint LastMove;
         static bool HideFlag;
@@ -437,9 +437,9 @@ namespace typingCS
         static int ConvIdx;
         /// <summary>
         /// The SafeMode entry is chosen by MultiAdv (1 when set, 0 otherwise) and then ORed with
-        /// Safe2022.
+        /// SafeNewIme.
         /// </summary>
-        static int SAFEMODE() { return SafeMode[MultiAdv ? 1 : 0] | Safe2022; }
+        static int SAFEMODE() { return SafeMode[MultiAdv ? 1 : 0] | SafeNewIme; }
         static uint StartRead;
         static int CountII;
         static int CountJJ;
@@ -924,7 +924,7 @@ namespace typingCS
         /// <summary>
         /// The encodings in enmode order, for the title.
         /// </summary>
-        static readonly string[] z = { "ASCII", "UTF-8", "UTF-16", "UTF-16BE", "EUC-JP", "Shift_JIS" };
+        static readonly string[] ENCODE_NAMES = { "ASCII", "UTF-8", "UTF-16", "UTF-16BE", "EUC-JP", "Shift_JIS" };
         /// <summary>
         /// The four faces indexed as Prop*2 + Mincho: gothic, mincho, proportional gothic,
         /// proportional mincho.
@@ -1021,7 +1021,7 @@ namespace typingCS
         static string PrevW = string.Empty;
         static int RawSize;
         static int IgnoreShow;
-        static int may2020;
+        static int DoEventsNest;
         static int NewIme;
         static int ProtectEvents;
         static int FastLevel;

@@ -352,9 +352,9 @@ namespace typingCS
       {
          uint wchr, w, w2;
 
-         uint[] aaa = new uint[36];
+         uint[] recent = new uint[36];
          int len, short_max, cnt, g;
-         int cntraw, zenkaku = 0, zentyped = 0;
+         int cntraw, ascii = 0, visible = 0;
          int posfull = 0, posshort = 0;
 
          int i_x, i_s_k;
@@ -366,7 +366,7 @@ namespace typingCS
          EndOfFile = 0;
          HaveKanji = HaveHanKana = HaveShort = HavePair = false;
          CountKK = CountII = CountJJ = 0;
-         for (cntraw = 0; cntraw < 24; cntraw++) aaa[cntraw] = 0;
+         for (cntraw = 0; cntraw < 24; cntraw++) recent[cntraw] = 0;
 
          Progress("英文チェック", 0, 0);
 
@@ -377,11 +377,11 @@ namespace typingCS
             wchr = Temp[cntraw];
             if (!SecondOfPairW((ushort)wchr) && wchr > 0x20)
             {
-               zentyped++;
-               if (wchr < 128) zenkaku++;
+               visible++;
+               if (wchr < 128) ascii++;
             }
          }
-         EngPer = (int)MyMulDiv((uint)zenkaku, 100, (uint)zentyped);
+         EngPer = (int)MyMulDiv((uint)ascii, 100, (uint)visible);
          SetEng();
 
          RawSize = cntraw;
@@ -405,27 +405,27 @@ namespace typingCS
 
             len = 0;
             brk = false;
-            // aaa holds the last 36 short-mode characters, newest first. A unit of 4 to 12
+            // recent holds the last 36 short-mode characters, newest first. A unit of 4 to 12
             // characters is folded when the next copy would follow three identical copies already
-            // in aaa.
+            // in recent.
             for (short_max = 4; short_max <= 12; short_max++)
             {
                int i_s = short_max - 1;
-               if (wchr != aaa[i_s] ||
-                  wchr != aaa[i_s + short_max] ||
-                  wchr != aaa[i_s + short_max + short_max]) continue;
+               if (wchr != recent[i_s] ||
+                  wchr != recent[i_s + short_max] ||
+                  wchr != recent[i_s + short_max + short_max]) continue;
                i_s--;
-               if (w != aaa[i_s] ||
-                  w != aaa[i_s + short_max] ||
-                  w != aaa[i_s + short_max + short_max]) continue;
+               if (w != recent[i_s] ||
+                  w != recent[i_s + short_max] ||
+                  w != recent[i_s + short_max + short_max]) continue;
 
                for (i_s_k = 2; i_s_k < short_max; i_s_k++)
                {
                   w2 = ZenPool[i_s_k];
                   i_s--;
-                  if (w2 != aaa[i_s] ||
-                     w2 != aaa[i_s + short_max] ||
-                     w2 != aaa[i_s + short_max + short_max]) break;
+                  if (w2 != recent[i_s] ||
+                     w2 != recent[i_s + short_max] ||
+                     w2 != recent[i_s + short_max + short_max]) break;
                }
                if (i_s_k == short_max)
                {
@@ -475,14 +475,14 @@ namespace typingCS
             {
                // ショートなし(通常)
 
-               for (i_s_k = 35; i_s_k > 0; i_s_k--) aaa[i_s_k] = aaa[i_s_k - 1];
-               aaa[0] = wchr;
+               for (i_s_k = 35; i_s_k > 0; i_s_k--) recent[i_s_k] = recent[i_s_k - 1];
+               recent[0] = wchr;
                posshort++;
             }
             PutWord();
          }
          TextW[CountJJ] = '\0';
-         K2Per = (int)MyMulDiv((uint)CountKK, 100, (uint)zentyped);
+         K2Per = (int)MyMulDiv((uint)CountKK, 100, (uint)visible);
          HaveKanji = (CountKK == 0) ? false : true;
          DataSize = (uint)CountJJ;
 
@@ -494,7 +494,7 @@ namespace typingCS
 
       private void SetTitle()
       {
-         string s1 = z[(int)EncodeMode];
+         string s1 = ENCODE_NAMES[(int)EncodeMode];
          string s2 = JPN_ENG[Eng];
          if (TextPath.Length == 0) return;
          Text = string.Format("{0} ({1}:{2}:{3}:Wide:Memory:{4}#) {5} {6}",
@@ -766,23 +766,23 @@ namespace typingCS
       private static bool MonitorEnumProc1(IntPtr hMonitor, IntPtr hdcMonitor, ref Rectangle lprcMonitor, ref int max)
       {
          MY_MONITORINFO info = default;
-         Rectangle rrr = default, intersect2 = default;
-         int gg2;
+         Rectangle work = default, overlap = default;
+         int area;
 
          // 40 is the byte size of MONITORINFO, which the API requires before the call.
          info.cbSize = 40;
          NativeMethods.GetMonitorInfo(hMonitor, out info);
-         NativeMethods.IntersectRect(out rrr, ref info.rcMonitor, ref info.rcWork);
-         NativeMethods.IntersectRect(out intersect2, ref rrr, ref MainRect);
+         NativeMethods.IntersectRect(out work, ref info.rcMonitor, ref info.rcWork);
+         NativeMethods.IntersectRect(out overlap, ref work, ref MainRect);
          // IntersectRect fills a RECT, so Width and Height hold the right and bottom edges;
          // subtracting Left and Top gives the real size. Example: left 0, right 1920 gives a width
          // of 1920.
-         gg2 = (intersect2.Width - intersect2.Left) * (intersect2.Height - intersect2.Top);
+         area = (overlap.Width - overlap.Left) * (overlap.Height - overlap.Top);
          // Keeps the work area of the monitor that overlaps the window most.
-         if (gg2 > max)
+         if (area > max)
          {
-            WorkArea = rrr;
-            max = gg2;
+            WorkArea = work;
+            max = area;
          }
          return true;
       }
@@ -1011,22 +1011,22 @@ namespace typingCS
 
          PositionY = 1 + menuStrip1.Height;
 
-         var flag = Swap[Eng];
+         var swap = Swap[Eng];
          if (CompactMode == 0)
          {
             // 通常のビュー
 
-            if (!flag) MyMove(hList, ListY);
+            if (!swap) MyMove(hList, ListY);
             SetFont(hFrom, FontText);
             SetFont(hText, FontText);
             MyMove(hText, size + EDIT_Y);
             MyMove(hFrom, size + EDIT_Y);
             MyMove(hInfo, DEF_HX2 + INFO_Y);
-            if (flag) MyMove(hList, ListY);
+            if (swap) MyMove(hList, ListY);
          }
          else
          {
-            if (!flag) MyMove(hList, ListY);
+            if (!swap) MyMove(hList, ListY);
             hText.Visible = hFrom.Visible = false;
             if (CompactMode <= 1)
             {
@@ -1036,7 +1036,7 @@ namespace typingCS
             {
                hInfo.Visible = false;
             }
-            if (flag) MyMove(hList, ListY);
+            if (swap) MyMove(hList, ListY);
          }
          ListW = new string(List, 0, ListLen);
          if (!IgnoreList) MySetWindowText(hList, ListW);

@@ -20,14 +20,14 @@ namespace typingCS
 			uint ntime;
 			int i, start;
 
-			int item1 = (CtrlX - FillMargin - EDIT_X) * Multi[(int)Eng];
+			int limit = (CtrlX - FillMargin - EDIT_X) * Multi[(int)Eng];
 			OpenDC(hFontText);
 			DispProg = 2;
 			// When position 0 is FIRST, CountW consumes it together with the next character, so
 			// both are dropped as a unit.
 			start = 1 + (GetChmode(0) == chmode.FIRST ? 1 : 0);
 			te.Width = 0;
-			// Grows the string until the width of the part after start exceeds item1.
+			// Grows the string until the width of the part after start exceeds limit.
 			for (i = 0; i < MaxEdit && i < NumRaw; i++)
 			{
 				sb.Append(TextW[i]);
@@ -35,7 +35,7 @@ namespace typingCS
 				{
 					NativeMethods.GetTextExtentPoint32(hDC, sb.ToString(start, i - start), i - start, out te);
 				}
-				if (item1 < te.Width)
+				if (limit < te.Width)
 				{
 					break;
 				}

@@ -51,7 +51,7 @@ namespace typingCS
 					return;
 				}
 				DispProg = 2;
-				may2020++;
+				DoEventsNest++;
 				// Waits Delay * 2 steps of 50 ms while still pumping messages; for example, Delay
 				// 5 waits 500 ms.
 				for (int i = Delay * 2; i > 0; i--)
@@ -59,7 +59,7 @@ namespace typingCS
 					Thread.Sleep(50);
 					MyDoEvents();
 				}
-				may2020--;
+				DoEventsNest--;
 				DispProg = 0;
 				WriteFrom(0);
 			}
@@ -247,9 +247,9 @@ namespace typingCS
 				return false;
 			}
 			// Counting proceeds only when the input grew past the last counted end.
-			bool kana = (n > CntPrev || Done != 0);
+			bool grew = (n > CntPrev || Done != 0);
 			CntPrev = n;
-			if (!kana)
+			if (!grew)
 			{
 				return false;
 			}
@@ -304,7 +304,7 @@ namespace typingCS
 		// 新IMEかどうか調べる
 		private void WaitNewIme()
 		{
-			Safe2022 = 0;
+			SafeNewIme = 0;
 			FastLevel++;
 			if (EngPer >= 100) return;
 			if (OsVer < WIN7) return;
@@ -320,11 +320,11 @@ namespace typingCS
 			if (NativeMethods.ImmGetCompositionStringW(hIMC, GCS_COMPSTR, IntPtr.Zero, 0) != 0) OldIme = true;
 			if (OldIme) return;
 
-			may2020++;
+			DoEventsNest++;
 			MyDoEvents();
 			if (StartTime != 0 && !MultiAdv)
 			{
-				Safe2022 = 1;
+				SafeNewIme = 1;
 			}
 			if (DebugMode && StartTime != 0)
 			{
@@ -336,7 +336,7 @@ namespace typingCS
 				}
 			}
 			FastIme = true;
-			may2020--;
+			DoEventsNest--;
 			// Set on every path that gets this far, so later calls return at the OldIme check.
 			OldIme = true;
 		}
@@ -419,9 +419,9 @@ namespace typingCS
 			uint i;
 			uint c, k, j;
 			uint zero = 0;
-			bool flag = true;
+			bool utf8 = true;
 			bool eucjp = false;
-			bool sjis = false;
+			bool utf8bom = false;
 			bool asci = true;
 
 			// Tried in order: UTF-16 by BOM or line feed, then UTF-8, then EUC-JP, and Shift_JIS
@@ -505,19 +505,19 @@ namespace typingCS
 					org[k] = 32;
 					mod = 32;
 				}
-				if (flag)
+				if (utf8)
 				{
 					if (c != 0) // bunretsuchu
 					{
 						if ((mod & 0xc0) != 0x80)
 						{
-							if (sjis)
+							if (utf8bom)
 							{
 								c = 0; // bunretsuchu kaijo
 							}
 							else
 							{
-								flag = false;
+								utf8 = false;
 							}
 						}
 						else
@@ -529,20 +529,20 @@ namespace typingCS
 							{
 								if (j <= min || (j >= 0xd800 && j < 0xe000))
 								{
-									if (sjis)
+									if (utf8bom)
 									{
 										zero++;
 									}
 									else
 									{
-										flag = false;
+										utf8 = false;
 									}
 								}
 								else if (j >= 0x100000)
 								{
-									if (!sjis)
+									if (!utf8bom)
 									{
-										flag = false;
+										utf8 = false;
 									}
 								}
 								else if (j >= 65536)
@@ -551,11 +551,11 @@ namespace typingCS
 								}
 								else if (j == 0xfeff)
 								{
-									// A U+FEFF decoded before any character sets sjis. After that,
+									// A U+FEFF decoded before any character sets utf8bom. After that,
 									// invalid sequences are dropped instead of rejecting UTF-8.
 									if (zero == 0)
 									{
-										sjis = true;
+										utf8bom = true;
 									}
 								}
 								else
@@ -572,9 +572,9 @@ namespace typingCS
 					}
 					else if (mod < 0xc0 || mod >= 0xf8)
 					{
-						if (!sjis)
+						if (!utf8bom)
 						{
-							flag = false;
+							utf8 = false;
 						}
 					}
 					else if (mod < 0xe0) // 2mojihantei
@@ -595,9 +595,9 @@ namespace typingCS
 						c = 3;
 						min = 0xffff;
 					}
-				} // if(flag)
+				} // if(utf8)
 			} // for
-			if (flag) // Utf8kakuho
+			if (utf8) // Utf8kakuho
 			{
 				temp = new char[zero];
 				j = c = k = zero = 0;
@@ -611,7 +611,7 @@ namespace typingCS
 					{
 						if ((mod & 0xc0) != 0x80)
 						{
-							if (sjis)
+							if (utf8bom)
 							{
 								c = 0; // bunretsuchu kaijo
 							}
@@ -625,7 +625,7 @@ namespace typingCS
 							{
 								if (j <= min || (j >= 0xd800 && j < 0xe000))
 								{
-									if (sjis)
+									if (utf8bom)
 									{
 										temp[zero++] = (char)j;
 									}

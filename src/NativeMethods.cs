@@ -157,7 +157,7 @@ internal static class NativeMethods
     internal static extern bool GetWindowRect(nint hwnd, out System.Drawing.Rectangle rect);
 
     [DllImport("user32.dll", SetLastError = false)]
-    internal static extern bool IntersectRect(out System.Drawing.Rectangle pro, ref System.Drawing.Rectangle bs, ref System.Drawing.Rectangle ty);
+    internal static extern bool IntersectRect(out System.Drawing.Rectangle lprcDst, ref System.Drawing.Rectangle lprcSrc1, ref System.Drawing.Rectangle lprcSrc2);
 
     [DllImport("user32.dll")]
     internal static extern nint GetDC(nint hwnd);
