@@ -12,10 +12,9 @@ namespace typingCS
 
         private Font MyCreateFont(ltmode list)
         {
-            int[] size = FontSize;
             // Size index: 0 for text, 1 for the list in normal mode, 2 for the list in any compact
             // mode.
-            int p = 0 + ((list == ltmode.TEXT_MODE) ? 0 : (1 + ((CompactMode == 0) ? 0 : 1)));
+            int p = (list == ltmode.TEXT_MODE) ? 0 : (1 + ((CompactMode == 0) ? 0 : 1));
             int face;
             if (list != ltmode.TEXT_MODE)
             {
@@ -37,7 +36,7 @@ namespace typingCS
             {
                 fontname = UME_FONT_NAMES[f];
             }
-            return new Font(fontname, size[p], Bold[(int)list] ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel);
+            return new Font(fontname, FontSize[p], Bold[(int)list] ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel);
         }
 
         private void ChangeFont(bool center)
@@ -800,7 +799,7 @@ namespace typingCS
                 {
                     textfile = field[1];
                 }
-                for (n = 2; n < field.Length; n = checked(n + 1))
+                for (n = 2; n < field.Length; ++n)
                 {
                     if (field[n] == "")
                     {
@@ -814,7 +813,7 @@ namespace typingCS
                     ++RecNum[0];
                 }
                 // Pre-increment steps over the empty line that ended the previous group.
-                for (n = ++n; n < field.Length; n = checked(n + 1))
+                for (++n; n < field.Length; ++n)
                 {
                     if (field[n] == "")
                     {
@@ -827,7 +826,7 @@ namespace typingCS
                     RecBase[1, RecNum[1]] = field[n];
                     ++RecNum[1];
                 }
-                for (n = ++n; n < field.Length; n = checked(n + 1))
+                for (++n; n < field.Length; ++n)
                 {
                     if (field[n] == "")
                     {
@@ -840,7 +839,7 @@ namespace typingCS
                     RecBase[2, RecNum[2]] = field[n];
                     ++RecNum[2];
                 }
-                for (n = ++n; n < field.Length; n = checked(n + 1))
+                for (++n; n < field.Length; ++n)
                 {
                     if (field[n] == "")
                     {

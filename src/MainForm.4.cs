@@ -267,19 +267,13 @@ namespace typingCS
 		{
 			checked
 			{
-				Label label = idcl;
-				int tabOrder = TabOrder;
-				TabOrder = tabOrder + 1;
-				label.TabIndex = tabOrder;
+				idcl.TabIndex = TabOrder++;
 				idcl.Font = FontDlg;
 				idcl.Left = DlgX();
 				idcl.Top = DlgY() + 2;
 				idcl.Width = DlgLabel;
 				idcl.Height = 21;
-				ComboBox comboBox = idc;
-				int tabOrder2 = TabOrder;
-				TabOrder = tabOrder2 + 1;
-				comboBox.TabIndex = tabOrder2;
+				idc.TabIndex = TabOrder++;
 				idc.Font = FontDlg;
 				// DlgX and DlgY are read before DlgCnt++ so the label and combo share one row.
 				idc.Left = DlgX() + DlgLabel;
@@ -294,10 +288,7 @@ namespace typingCS
 		{
 			checked
 			{
-				CheckBox checkBox = idc;
-				int tabOrder = TabOrder;
-				TabOrder = tabOrder + 1;
-				checkBox.TabIndex = tabOrder;
+				idc.TabIndex = TabOrder++;
 				idc.Font = FontDlg;
 				idc.Left = DlgX();
 				idc.Top = DlgY();
@@ -314,19 +305,13 @@ namespace typingCS
 				// Two columns of DlgWidth plus a 14-pixel margin on each side.
 				int w = DLG_MARGIN_LEFT + DLG_MARGIN_RIGHT + DlgWidth * 2;
 				int h = b + DLG_OK_AREA_Y;
-				Button button = ok;
-				int tabOrder = TabOrder;
-				TabOrder = tabOrder + 1;
-				button.TabIndex = tabOrder;
+				ok.TabIndex = TabOrder++;
 				ok.Font = FontDlg;
 				ok.Left = w - DLG_MARGIN_RIGHT - DLG_OK_X * 2 - DLG_OK_BETWEEN;
 				ok.Top = b + 21;
 				ok.Width = DLG_OK_X;
 				ok.Height = DLG_OK_Y;
-				Button button2 = cancel;
-				int tabOrder2 = TabOrder;
-				TabOrder = tabOrder2 + 1;
-				button2.TabIndex = tabOrder2;
+				cancel.TabIndex = TabOrder++;
 				cancel.Font = FontDlg;
 				cancel.Left = w - DLG_MARGIN_RIGHT - DLG_OK_X;
 				cancel.Top = b + 21;
@@ -940,7 +925,7 @@ namespace typingCS
 								hWnd = IntPtr.Zero;
 							}
 						}
-						IgnoreShow = checked(IgnoreShow + 1);
+						IgnoreShow++;
 						if (hWnd != IntPtr.Zero)
 						{
 							int lpdwProcessId;

@@ -211,7 +211,6 @@ namespace typingCS
             uint w, v, v2;
             bool alph;
             uint u;
-            char br;
 
             w = NextChar;
             if (w == 0)
@@ -264,8 +263,7 @@ namespace typingCS
                if (v == 0x3000U) continue;
             }
 
-            br = Compress(w, NextChar);
-            if ((v = br) != 0)
+            if ((v = Compress(w, NextChar)) != 0)
             {
                NextChar = GetSrc();
                if (ShiftPool(v, 0)) continue;
@@ -310,8 +308,7 @@ namespace typingCS
             u = ToZenKanaW(w);
             if ((v = u) != 0)
             {
-               char br2 = Compress(v, ToZenKanaW(NextChar));
-               if ((v = br2) != 0)
+               if ((v = Compress(v, ToZenKanaW(NextChar))) != 0)
                {
                   v2 = GetSrc();
                   if (ShiftPool(v, w + (NextChar << 16)))
@@ -730,7 +727,7 @@ namespace typingCS
             ListLen = 0;
             return true;
          }
-         sr.Read(buf, 0, (int)size0);
+         sr.Read(buf, 0, size0);
          sr.Close();
 
          IgnoreProg = true;
@@ -790,10 +787,9 @@ namespace typingCS
       private void SetWorkArea()
       {
          NativeMethods.SystemParametersInfoA(SPI_GETWORKAREA, 0, out WorkArea, IntPtr.Zero);
-         Point loc = Location;
          // MainRect is built in RECT form (right and bottom edges) so it can go straight to
          // IntersectRect in MonitorEnumProc1.
-         MainRect = new Rectangle(loc.X, Location.Y, Location.X + Width, Location.Y + Height);
+         MainRect = new Rectangle(Location.X, Location.Y, Location.X + Width, Location.Y + Height);
          if (!ResetDisplay)
          {
             int num = 0;

@@ -333,7 +333,7 @@ namespace typingCS
 				// Fromの残りを上書き
 				for (i = 0; i < n; i++)
 				{
-					From[i] = (char)TextW[Head + i];
+					From[i] = TextW[Head + i];
 				}
 				FromLen -= Ofs;
 				Ofs = 0;
@@ -373,7 +373,7 @@ namespace typingCS
 
 			for (i = 0; i < SZ_SP_CHAR; i++)
 			{
-				if (w == (char)SP_CHAR_W[i])
+				if (w == SP_CHAR_W[i])
 				{
 					break;
 				}

@@ -210,7 +210,7 @@ namespace typingCS
 			{
 				// From is rebuilt as the already matched text. Mode non-zero appends the remaining
 				// normalized input from HeadOfs + Ofs. Ofs is reset to 0.
-				sb.Append(From[i] = (char)TextW[Head + i]);
+				sb.Append(From[i] = TextW[Head + i]);
 			}
 			if (mode != 0)
 			{
