@@ -288,7 +288,7 @@ namespace typingCS
                 {
                     --Num;
                     // A surrogate pair counts as one typed character. The lead unit gets code 2,
-                    // and the loop then steps onto the trailing unit, which line 273 marks SECOND.
+                    // and the loop then steps onto the trailing unit, which is marked SECOND below.
                     TextTemp[(i >> 4)] |= 2u << ((i & 15) * 2);
                     ++i;
                     mode = chmode.SECOND;
@@ -619,8 +619,8 @@ namespace typingCS
             DlgMargin = 0;
             SetWorkArea();
 
-            // Size minus ClientSize is the window frame and title. Line 589 adds 14 px side
-            // margins, and line 590 adds 14 px on top plus 70 px for the button area.
+            // Size minus ClientSize is the window frame and title. dlgMarginX adds the side
+            // margins, and dlgMarginY the top margin plus the button area.
             Size dlgSize = dlg.Size;
             Size dlgClientSize = dlg.ClientSize;
             for (a = 0; a < RecNum[mode]; ++a)
